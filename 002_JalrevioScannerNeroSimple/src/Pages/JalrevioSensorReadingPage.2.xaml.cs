@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Jalrevio.Scanner.NeroSimple.Pages
+{      
+    public partial class JalrevioSensorReadingPage : ContentPage
+    {
+    }
+}
