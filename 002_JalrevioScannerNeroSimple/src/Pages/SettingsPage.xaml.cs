@@ -205,7 +205,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
                 spvm.MaxOxygenSensorVoltsString = 0.9.ToString();
                 spvm.MinOxygenSensorVoltsString = 0.1.ToString();
 
-                spvm.NetworkTechnology = ELM327NetworkTechnology.WiFi;
+                spvm.NetworkTechnology = ELM327NetworkTechnology.WIFI;
 
                 spvm.serverAddress = "192.168.0.10";
                 spvm.TCPPort = 35000.ToString();
@@ -220,12 +220,12 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
             // Only WifiSelectedButon selects Wi-Fi. Any other sender selects Bluetooth.
             if (sender.Equals(WifiSelectedButon))
             {
-                spvm.NetworkTechnology = ELM327NetworkTechnology.WiFi;
+                spvm.NetworkTechnology = ELM327NetworkTechnology.WIFI;
                 await CheckHardwareEnabled();
             }
             else
             {
-                spvm.NetworkTechnology = ELM327NetworkTechnology.Bluetooth;
+                spvm.NetworkTechnology = ELM327NetworkTechnology.BLUETOOTH;
                 await CheckHardwareEnabled();
             }
         }

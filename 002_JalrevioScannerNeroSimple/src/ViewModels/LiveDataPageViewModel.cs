@@ -101,11 +101,11 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
 
         public void setOBDReadVariableMode()
         {
-            _obdii.setOBDMode(OBDModeEnum.ReadVariable);
+            _obdii.setOBDMode(OBDModeEnum.readVariableMode);
         }
         public void setOBDDefaultMode()
         {
-            _obdii.setOBDMode(OBDModeEnum.Default);
+            _obdii.setOBDMode(OBDModeEnum.defaultMode);
         }
     }
 }

@@ -13,7 +13,7 @@ using Jalrevio.Scanner.NeroSimple.Core.Devices;
 using Jalrevio.Scanner.NeroSimple.Resources.Localization;
 using Jalrevio.Scanner.NeroSimple.Core.Utils;
 using Jalrevio.Scanner.NeroSimple.Utils;
-using Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
+using static Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
 using System.Threading.Tasks;
 
 #endregion [UsingDirectives]
@@ -139,7 +139,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         public int protocolFoundNumber { get; set; }
         public string protocolName { get; set; }
 
-        private MainPageMode _MPDiagOrSensorReadingMode = MainPageMode.DiagELM327;
+        private MainPageMode _MPDiagOrSensorReadingMode = MainPageMode.ELM327Adapter;
         public MainPageMode MPDiagOrSensorReadingMode
         {
             get => _MPDiagOrSensorReadingMode;
@@ -158,8 +158,8 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                 }
             }
         }
-        public bool IsELM327MainPageMode => MPDiagOrSensorReadingMode == MainPageMode.DiagELM327;
-        public bool IsJalrevioSensorReadingMainPageMode => MPDiagOrSensorReadingMode == MainPageMode.SensorReaderJalrevio;
+        public bool IsELM327MainPageMode => MPDiagOrSensorReadingMode == MainPageMode.ELM327Adapter;
+        public bool IsJalrevioSensorReadingMainPageMode => MPDiagOrSensorReadingMode == MainPageMode.JalrevioSensorReading;
 
 
         public IModuleDiag _obdii
@@ -172,14 +172,14 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         /// <summary>
         /// ElmConfig is dereferenced, so these need FetchELM327Config to have run first.
         /// </summary>
-        public bool IsELMReady => ELM327 != null && ELM327.ready && ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.Bluetooth;
+        public bool IsELMReady => ELM327 != null && ELM327.ready && ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.BLUETOOTH;
         /// <summary>
         /// &amp;&amp; binds tighter than ||, so this reads "no controller, or (not ready and
         /// Bluetooth)". With Wi-Fi and a controller present it is false.
         /// </summary>
-        public bool IsELMNotReady => ELM327 == null || !ELM327.ready && ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.Bluetooth;
-        public bool IsBluetoothSelected => ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.Bluetooth;
-        public bool IsWifiSelected => ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.Wifi;
+        public bool IsELMNotReady => ELM327 == null || !ELM327.ready && ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.BLUETOOTH;
+        public bool IsBluetoothSelected => ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.BLUETOOTH;
+        public bool IsWifiSelected => ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.WIFI;
 
 
         public bool IsBluetoothConnectButtonVisible
@@ -188,7 +188,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
             {
                 // In diagnostic mode visibility follows the ELM327 controller's ready flag. In
                 // sensor mode it follows JalrevioSensorReader.IsSetup, not isConnected.
-                if (MPDiagOrSensorReadingMode == MainPageMode.DiagELM327)
+                if (MPDiagOrSensorReadingMode == MainPageMode.ELM327Adapter)
                 {
                     return IsELMNotReady && IsELM327MainPageMode;
                 }
@@ -203,7 +203,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         {
             get
             {
-                if (MPDiagOrSensorReadingMode == MainPageMode.DiagELM327)
+                if (MPDiagOrSensorReadingMode == MainPageMode.ELM327Adapter)
                 {
                     return IsELMReady && IsELM327MainPageMode;
                 }
@@ -383,15 +383,15 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
             // Sensor-reader mode needs both Bluetooth and a stored "MainPageMode" preference of
             // SensorReaderJalrevio. Wi-Fi always gives diagnostic mode whatever the preference
             // says.
-            var mode = elmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.Bluetooth &&
-                       PreferencesManager.GetKeyValue("MainPageMode", MainPageMode.DiagELM327)
-                                 == MainPageMode.SensorReaderJalrevio ?
-                       MainPageMode.SensorReaderJalrevio :
-                       MainPageMode.DiagELM327;
+            var mode = elmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.BLUETOOTH &&
+                       PreferencesManager.GetKeyValue("MainPageMode", MainPageMode.ELM327Adapter)
+                                 == MainPageMode.JalrevioSensorReading ?
+                       MainPageMode.JalrevioSensorReading :
+                       MainPageMode.ELM327Adapter;
 
             MPDiagOrSensorReadingMode = mode;
 
-            if (mode == MainPageMode.SensorReaderJalrevio)
+            if (mode == MainPageMode.JalrevioSensorReading)
             {
                 connectedText = AppResources.JalrevioSensor;
             }
@@ -422,7 +422,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                 if (IsELM327MainPageMode)
                 {
                     var elm327 = ELM327;
-                    if (!elm327.ready && ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.Bluetooth)
+                    if (!elm327.ready && ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.BLUETOOTH)
                     {
                         if (!await elm327.connectBluetoothTo(ElmConfig.BluetoothAddress, false))
                         {
@@ -510,7 +510,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                 if (IsELM327MainPageMode)
                 {
                     var elm327 = ELM327;
-                    if (elm327.ready && ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.Bluetooth)
+                    if (elm327.ready && ElmConfig.ELM327NetworkTechnology == ELM327NetworkTechnology.BLUETOOTH)
                     {
                         if (elm327.isBluetoothConnected)
                         {

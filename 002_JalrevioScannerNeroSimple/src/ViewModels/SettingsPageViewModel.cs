@@ -1,4 +1,4 @@
-using Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
+using static Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
 using Jalrevio.Scanner.NeroSimple.Core.Bluetooth;
 using Jalrevio.Scanner.NeroSimple.Core.Devices;
 using Jalrevio.Scanner.NeroSimple.Core.Utils;
@@ -83,7 +83,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         {
             get
             {
-                if (NetworkTechnology != ELM327NetworkTechnology.Wifi)
+                if (NetworkTechnology != ELM327NetworkTechnology.WIFI)
                 {
                     return Color.LightGray;
                 }
@@ -97,7 +97,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         {
             get
             {
-                if (NetworkTechnology != ELM327NetworkTechnology.Bluetooth)
+                if (NetworkTechnology != ELM327NetworkTechnology.BLUETOOTH)
                 {
                     return Color.LightGray;
                 }
@@ -111,7 +111,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         {
             get
             {
-                if (NetworkTechnology != ELM327NetworkTechnology.Bluetooth)
+                if (NetworkTechnology != ELM327NetworkTechnology.BLUETOOTH)
                 {
                     return false;
                 }
@@ -126,7 +126,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         {
             get
             {
-                if (NetworkTechnology != ELM327NetworkTechnology.Wifi)
+                if (NetworkTechnology != ELM327NetworkTechnology.WIFI)
                 {
                     return false;
                 }
@@ -267,11 +267,11 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                 // BluetoothDeviceIsJalrevioSensor changes.
                 if (BluetoothDeviceIsJalrevioSensor == false)
                 {
-                    return MainPageMode.Scanner;
+                    return MainPageMode.ELM327Adapter;
                 }
                 else
                 {
-                    return MainPageMode.SpecialFunc;
+                    return MainPageMode.JalrevioSensorReading;
                 }
             }
         }
@@ -572,9 +572,9 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
             }
 
             NetworkTechnology = cfg.ELM327NetworkTechnology;
-            // Slow in the UI maps to Normal speed and not-slow to Fast;
+            // Slow in the UI maps to SLOW and not-slow to NORMAL;
             // ReadingSpeedOptionFromSelection applies the inverse mapping.
-            IsResponseReadingSpeedSlow = cfg.ResponseReadingSpeedOption == ELM327ResponseReadingSpeedOption.Normal;
+            IsResponseReadingSpeedSlow = cfg.ResponseReadingSpeedOption == ELM327ResponseReadingSpeedOption.SLOW;
             serverAddress = (cfg.ServerIPAddress);
             TCPPort = cfg.TCPPort.ToString();
 
@@ -599,11 +599,11 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
             ELM327ResponseReadingSpeedOption retval;
             if (this.IsResponseReadingSpeedSlow)
             {
-                retval = ELM327ResponseReadingSpeedOption.Normal;
+                retval = ELM327ResponseReadingSpeedOption.SLOW;
             }
             else
             {
-                retval = ELM327ResponseReadingSpeedOption.Fast;
+                retval = ELM327ResponseReadingSpeedOption.NORMAL;
             }
             return retval;
         }

@@ -1,4 +1,4 @@
-using Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
+using static Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
 using Jalrevio.Scanner.NeroSimple.Core.Devices;
 using SQLite;
 using System;
@@ -67,7 +67,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Utils
         #endregion
         
         public const string MainPageModeKeyName = "MainPageMode";
-        public const MainPageMode MainPageModeValue = MainPageMode.Normal;
+        public const MainPageMode MainPageModeValue = MainPageMode.ELM327Adapter;
         #region First boot message at Splash Page Constants
 
         public const string FirstTimeBootKeyName = "FirstTimeBoot";

@@ -1,6 +1,6 @@
 using OxyPlot;
 using OxyPlot.Series;
-using Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
+using static Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
 using Jalrevio.Scanner.NeroSimple.Core.Bluetooth;
 using Jalrevio.Scanner.NeroSimple.Core.Devices;
 using Jalrevio.Scanner.NeroSimple.Core.Utils;

@@ -1,5 +1,5 @@
 using DryIoc;
-using Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
+using static Jalrevio.Scanner.NeroSimple.Abstractions.UIAbstractions;
 using Jalrevio.Scanner.NeroSimple.Core.Bluetooth;
 using Jalrevio.Scanner.NeroSimple.Core.ModuleDiag;
 using Jalrevio.Scanner.NeroSimple.Core.Models;
@@ -159,12 +159,12 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels.SpecialFunctions
 
         public void setOBDReadVariableMode()
         {
-            _obdii.setOBDMode(OBDModeEnum.SpecialFunctions);
+            _obdii.setOBDMode(OBDModeEnum.readVariableMode);
         }
 
         public void setOBDDefaultMode()
         {
-            _obdii.setOBDMode(OBDModeEnum.Default);
+            _obdii.setOBDMode(OBDModeEnum.defaultMode);
         }
     }
 }

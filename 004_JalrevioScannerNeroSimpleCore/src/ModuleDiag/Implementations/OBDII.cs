@@ -105,7 +105,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.ModuleDiag.Implementations
         /// <summary>
         /// With ReadStreamTimeout at -1 the reads rely on the adapter's own timing. ATST32 sets the
         /// adapter timeout in 4 ms steps (0x32 = 50, about 200 ms). ATAT2 makes adaptive timing
-        /// aggressive in NORMAL, while FAST turns it off with ATAT0 and waits 100 ms so the adapter
+        /// aggressive in NORMAL, while SLOW turns it off with ATAT0 and waits 100 ms so the adapter
         /// settles before the next command. Any other speed option sends nothing.
         /// </summary>
         private async Task SetOBDDefaultModeToELM(ELM327ResponseReadingSpeedOption readingSpeedOption)
@@ -116,7 +116,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.ModuleDiag.Implementations
                 await elm327Controller.sendMessageAsync("atst32");
                 await elm327Controller.sendMessageAsync("atat2");
             }
-            else if (readingSpeedOption == ELM327ResponseReadingSpeedOption.FAST)
+            else if (readingSpeedOption == ELM327ResponseReadingSpeedOption.SLOW)
             {
                 elm327Controller.ReadStreamTimeout = -1;
                 await elm327Controller.sendMessageAsync("atst32");
@@ -127,7 +127,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.ModuleDiag.Implementations
 
         /// <summary>
         /// Read-variable mode trades latency for reliability. NORMAL uses a 400 ms stream timeout
-        /// and ATST16 (0x16 = 22 steps, about 88 ms). FAST uses 3000 ms and ATST64 (0x64 = 100
+        /// and ATST16 (0x16 = 22 steps, about 88 ms). SLOW uses 3000 ms and ATST64 (0x64 = 100
         /// steps, about 400 ms).
         /// </summary>
         private async Task SetOBDReadVariableModeToELM(ELM327ResponseReadingSpeedOption readingSpeedOption)
@@ -137,7 +137,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.ModuleDiag.Implementations
                 elm327Controller.ReadStreamTimeout = 400;
                 await elm327Controller.sendMessageAsync("atst16");
             }
-            else if (readingSpeedOption == ELM327ResponseReadingSpeedOption.FAST)
+            else if (readingSpeedOption == ELM327ResponseReadingSpeedOption.SLOW)
             {
                 elm327Controller.ReadStreamTimeout = 3000;
                 await elm327Controller.sendMessageAsync("atst64");
