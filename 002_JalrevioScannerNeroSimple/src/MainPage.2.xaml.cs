@@ -6,9 +6,25 @@ using Jalrevio.Scanner.NeroSimple.CustomViews.Controls;
 
 namespace Jalrevio.Scanner.NeroSimple
 {
-    [DesignTimeVisible(false)]
     public partial class MainPage : ContentPage
     {
+        private Button bluetoothConnectButton;
+        private Button bluetoothDisconnectButton;
+        private Grid gridLayoutView;
+        private Label connectedStatusLabel;
+        private ActivityIndicator activityIndicator;
+        private DisablingButton connectToECUButton;
+        private DisablingButton readPIDVariableButton;
+        private DisablingButton readAndClearDTCButton;
+        private DisablingButton testsButton;
+        private DisablingButton jalrevioSensorReadingButton;
+        private Label clickableForPSRButtonLabel;
+        private DisablingButton settingsButton;
+        private Button copyButton;
+        private Image redLightImage;
+        private Image greenLightImage;
+        private StackLayout elm327ConnectedLabelAndIcon;
+
 		/// <summary>
 		/// Builds the whole page in code; fields are created first so styles and handlers can
 		/// reference them.

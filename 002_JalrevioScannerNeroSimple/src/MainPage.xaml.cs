@@ -1,5 +1,4 @@
 using Jalrevio.Scanner.NeroSimple.CustomViews.Controls;
-using Jalrevio.Scanner.NeroSimple.Resources.Fonts;
 using Jalrevio.Scanner.NeroSimple.Resources.Localization;
 using Jalrevio.Scanner.NeroSimple.ViewModels;
 using Jalrevio.Scanner.NeroSimple.Pages;
@@ -13,6 +12,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Jalrevio.Scanner.NeroSimple.Pages.SpecialFunctions;
 using Jalrevio.Scanner.NeroSimple.Core.Utils;
+using Jalrevio.Scanner.NeroSimple.ViewModels.SubViewModels;
 
 namespace Jalrevio.Scanner.NeroSimple
 {

@@ -4,10 +4,8 @@ using Plugin.SimpleAudioPlayer;
 using System.Diagnostics;
 using Xamarin.Essentials;
 using OxyPlot;
-using Jalrevio.Scanner.NeroSimple.Protocol;
 using Jalrevio.Scanner.NeroSimple.Resources.Localization;
 using Jalrevio.Scanner.NeroSimple.Utils;
-using Jalrevio.Scanner.NeroSimple.Resources.Settings;
 
 namespace Jalrevio.Scanner.NeroSimple.Pages
 {

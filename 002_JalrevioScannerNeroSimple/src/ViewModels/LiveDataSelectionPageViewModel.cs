@@ -1,3 +1,4 @@
+using System;
 using Jalrevio.Scanner.NeroSimple.Core.ModuleDiag;
 using Jalrevio.Scanner.NeroSimple.Core.Models;
 using Jalrevio.Scanner.NeroSimple.ViewModels.Infrastructure;

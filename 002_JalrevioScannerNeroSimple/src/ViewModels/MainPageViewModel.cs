@@ -6,6 +6,7 @@ using Jalrevio.Scanner.NeroSimple.ViewModels.Infrastructure;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Jalrevio.Scanner.NeroSimple.Core.ModuleDiag;
+using Jalrevio.Scanner.NeroSimple.ViewModels.SubViewModels;
 
 using DryIoc;
 using Jalrevio.Scanner.NeroSimple.Core.Bluetooth;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using DryIoc;
 using Jalrevio.Scanner.NeroSimple.Core.ModuleDiag;
 using Jalrevio.Scanner.NeroSimple.Core.Models;
-using Jalrevio.Scanner.NeroSimple.Extensions;
 using Jalrevio.Scanner.NeroSimple.Models;
 using Jalrevio.Scanner.NeroSimple.Resources.Localization;
 using Jalrevio.Scanner.NeroSimple.ViewModels.Infrastructure;
@@ -169,7 +168,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
 
                 debugResponseText = string.Empty;
 
-                var dicDTC = await _obdii.readDTC(partOne: true);   //pending
+                var dicDTC = await _obdii.readDTC(searchPendingDTCs: true);   //pending
                 debugResponseText = _obdii.lastResponse;
 
                 // A null result leaves that group's earlier codes in place. A non-null result
@@ -184,7 +183,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                     });
                 }
 
-                dicDTC = await _obdii.readDTC(partOne: false);  //current
+                dicDTC = await _obdii.readDTC(searchPendingDTCs: false);  //current
                 debugResponseText += _obdii.lastResponse;
 
                 if (dicDTC != null)

@@ -4,7 +4,6 @@ using Jalrevio.Scanner.NeroSimple.Core.Devices;
 using Jalrevio.Scanner.NeroSimple.Core.Utils;
 using Jalrevio.Scanner.NeroSimple.Utils;
 using Jalrevio.Scanner.NeroSimple.ViewModels.Infrastructure;
-using Jalrevio.Scanner.NeroSimple.Views;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -480,10 +479,10 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         /// </summary>
         public SettingsPageViewModel() : base()
         {
-            if (Application.Current.Properties.ContainsKey(Constants.PREFES_KEY_COOL_TEMP_WARNING))
+            if (Application.Current.Properties.ContainsKey(Constants.CoolingTempWarningKeyName))
             {
                 // The coolant limit is stored as int, unlike the volt limits stored as double.
-                CoolingTempWarningString = ((int)Application.Current.Properties[Constants.PREFES_KEY_COOL_TEMP_WARNING]).ToString();
+                CoolingTempWarningString = ((int)Application.Current.Properties[Constants.CoolingTempWarningKeyName]).ToString();
             }
             else
             {
@@ -492,45 +491,45 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                 CoolingTempWarningString = 95.ToString();
             }
 
-            if (Application.Current.Properties.ContainsKey(Constants.PREFS_KEY_SF_MAX_OXYGEN_VOLTS))
+            if (Application.Current.Properties.ContainsKey(Constants.MaxOxygenSensorVoltsKeyName))
             {
-                MaxOxygenSensorVoltsString = ((double)Application.Current.Properties[Constants.PREFS_KEY_SF_MAX_OXYGEN_VOLTS]).ToString();
+                MaxOxygenSensorVoltsString = ((double)Application.Current.Properties[Constants.MaxOxygenSensorVoltsKeyName]).ToString();
             }
             else
             {
-                MaxOxygenSensorVoltsString = Constants.MAX_OXYGEN_SENSOR_VOLTS.ToString();
+                MaxOxygenSensorVoltsString = Constants.MaxOxygenSensorVoltsValue.ToString();
             }
 
-            if (Application.Current.Properties.ContainsKey(Constants.PREFS_KEY_SF_MIN_OXYGEN_VOLTS))
+            if (Application.Current.Properties.ContainsKey(Constants.MinOxygenSensorVoltsKeyName))
             {
-                MinOxygenSensorVoltsString = ((double)Application.Current.Properties[Constants.PREFS_KEY_SF_MIN_OXYGEN_VOLTS]).ToString();
+                MinOxygenSensorVoltsString = ((double)Application.Current.Properties[Constants.MinOxygenSensorVoltsKeyName]).ToString();
             }
             else
             {
-                MinOxygenSensorVoltsString = Constants.MIN_OXYGEN_SENSOR_VOLTS.ToString();
+                MinOxygenSensorVoltsString = Constants.MinOxygenSensorVoltsValue.ToString();
             }
 
-            if (Application.Current.Properties.ContainsKey(Constants.PREFS_KEY_SF_MAX_BATTERY_VOLTS))
+            if (Application.Current.Properties.ContainsKey(Constants.MaxBatteryVoltsKeyName))
             {
-                MaxBatteryVoltsString = ((double)Application.Current.Properties[Constants.PREFS_KEY_SF_MAX_BATTERY_VOLTS]).ToString();
+                MaxBatteryVoltsString = ((double)Application.Current.Properties[Constants.MaxBatteryVoltsKeyName]).ToString();
             }
             else
             {
-                MaxBatteryVoltsString = Constants.MAX_BATTERY_VOLTS.ToString();
+                MaxBatteryVoltsString = Constants.MaxBatteryVoltsValue.ToString();
             }
 
-            if (Application.Current.Properties.ContainsKey(Constants.PREFS_KEY_SF_MIN_BATTERY_VOLTS))
+            if (Application.Current.Properties.ContainsKey(Constants.MinBatteryVoltsKeyName))
             {
-                MinBatteryVoltsString = ((double)Application.Current.Properties[Constants.PREFS_KEY_SF_MIN_BATTERY_VOLTS]).ToString();
+                MinBatteryVoltsString = ((double)Application.Current.Properties[Constants.MinBatteryVoltsKeyName]).ToString();
             }
             else
             {
-                MinBatteryVoltsString = Constants.MIN_BATTERY_VOLTS.ToString();
+                MinBatteryVoltsString = Constants.MinBatteryVoltsValue.ToString();
             }
 
-            if (Application.Current.Properties.ContainsKey(Constants.PREFS_KEY_SF_FLASH_BUTTONS_LIVE_DATA))
+            if (Application.Current.Properties.ContainsKey(Constants.FlashingButtonsLiveDataSelectionKeyName))
             {
-                FlashingLiveDataSelectionButtons = (bool)Application.Current.Properties[Constants.PREFS_KEY_SF_FLASH_BUTTONS_LIVE_DATA];
+                FlashingLiveDataSelectionButtons = (bool)Application.Current.Properties[Constants.FlashingButtonsLiveDataSelectionKeyName];
             }
             else
             {
@@ -561,9 +560,9 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         {
             ELM327AdapterConfiguration cfg;
 
-            if (Application.Current.Properties.ContainsKey(PreferencesManager.ELM327_CONFIGURATION_KEY))
+            if (Application.Current.Properties.ContainsKey(Constants.ELM327ConfigurationKeyName))
             {
-                string stringCfg = (string)Application.Current.Properties[PreferencesManager.ELM327_CONFIGURATION_KEY];
+                string stringCfg = (string)Application.Current.Properties[Constants.ELM327ConfigurationKeyName];
                 cfg = (ELM327AdapterConfiguration)XMLSerializer.Deserialize((string)stringCfg, typeof(ELM327AdapterConfiguration));
             }
             else
@@ -584,7 +583,7 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
 
             // Set after the selection so the stored flag wins; the first selection never
             // recomputes it.
-            BluetoothDeviceIsJalrevioSensor = PreferencesManager.GetKeyValue(PreferencesManager.IS_JALREVIO_SENSOR_KEY, false);
+            BluetoothDeviceIsJalrevioSensor = PreferencesManager.GetKeyValue(Constants.IsJalrevioSensorKey, false);
         }
         public async System.Threading.Tasks.Task<bool> IsBluetoothEnabled()
         {

@@ -110,8 +110,13 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Utils
         public const string MinOxygenSensorVoltsKeyName = "SpecFunc_MinOxygenSensorVolts";
         public const double MinOxygenSensorVoltsValue = 0.1;
 
-        public const string CoolingTempWarningKeyName = "SpecFunc_CoolingTempWarning";
+        public const string CoolingTempWarningKeyName = "CoolingTempWarning";
         public const int CoolingTempWarningValue = 95;
+
+        /// <summary>
+        /// OBD service that readVariableValue sends for current data.
+        /// </summary>
+        public const string OBD_MODE_READ_VARIABLE = "01";
 
         #endregion
 

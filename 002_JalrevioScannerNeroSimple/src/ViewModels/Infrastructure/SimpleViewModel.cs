@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.ComponentModel.DataAnnotations;
 
 namespace Jalrevio.Scanner.NeroSimple.ViewModels.Infrastructure
 {

@@ -87,29 +87,29 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels.SpecialFunctions
 
         private void fetchUserPreferences()
         {
-            if (Application.Current.Properties.ContainsKey(Constants.PREFS_KEY_SF_MAX_BATTERY_VOLTS))
+            if (Application.Current.Properties.ContainsKey(Constants.MaxBatteryVoltsKeyName))
             {
-                this.UserPrefLimitHigh = (double)Application.Current.Properties[Constants.PREFS_KEY_SF_MAX_BATTERY_VOLTS];
+                this.UserPrefLimitHigh = (double)Application.Current.Properties[Constants.MaxBatteryVoltsKeyName];
             }
             else
             {
-                this.UserPrefLimitHigh = (double)Constants.MAX_BATTERY_VOLTS;
+                this.UserPrefLimitHigh = (double)Constants.MaxBatteryVoltsValue;
             }
 
-            if (Application.Current.Properties.ContainsKey(Constants.PREFS_KEY_SF_MIN_BATTERY_VOLTS))
+            if (Application.Current.Properties.ContainsKey(Constants.MinBatteryVoltsKeyName))
             {
-                this.UserPrefLimitLow = (double)Application.Current.Properties[Constants.PREFS_KEY_SF_MIN_BATTERY_VOLTS];
+                this.UserPrefLimitLow = (double)Application.Current.Properties[Constants.MinBatteryVoltsKeyName];
             }
             else
             {
-                this.UserPrefLimitLow = (double)Constants.MIN_BATTERY_VOLTS;
+                this.UserPrefLimitLow = (double)Constants.MinBatteryVoltsValue;
             }
 
             // Swapped limits reset both to defaults, so the colouring bands never invert.
             if (UserPrefLimitLow > UserPrefLimitHigh)
             {
-                UserPrefLimitLow = (double)Constants.MIN_BATTERY_VOLTS;
-                UserPrefLimitHigh = (double)Constants.MAX_BATTERY_VOLTS;
+                UserPrefLimitLow = (double)Constants.MinBatteryVoltsValue;
+                UserPrefLimitHigh = (double)Constants.MaxBatteryVoltsValue;
             }
         }
 

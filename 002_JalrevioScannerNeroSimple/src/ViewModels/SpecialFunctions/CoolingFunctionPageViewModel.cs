@@ -86,10 +86,10 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels.SpecialFunctions
         {
             _obdii = App._container.Resolve<IModuleDiag>();
 
-            if (Application.Current.Properties.ContainsKey(PREFES_KEY_COOL_TEMP_WARNING))
+            if (Application.Current.Properties.ContainsKey(CoolingTempWarningKeyName))
             {
                 // Cast assumes the setting was stored as int, as the settings screen does.
-                highThreshold = (int)Application.Current.Properties[PREFES_KEY_COOL_TEMP_WARNING];
+                highThreshold = (int)Application.Current.Properties[CoolingTempWarningKeyName];
             }
             else
             {

@@ -1,0 +1,8 @@
+namespace Jalrevio.Scanner.NeroSimple.ViewModels.SpecialFunctions
+{
+    public enum CoolingState
+    {
+        Normal,
+        Overheat
+    }
+}
