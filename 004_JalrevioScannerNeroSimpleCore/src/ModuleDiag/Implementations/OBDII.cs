@@ -654,9 +654,9 @@ namespace Jalrevio.Scanner.NeroSimple.Core.ModuleDiag.Implementations
 
 
         /// <summary>
-        /// Expands a four-byte support bitmap into PID numbers from startPID upward. BitArray
-        /// numbers bits from the least significant bit of each byte, so bitArray[0] is bit 0 of the
-        /// first byte, and that bit is mapped to startPID.
+        /// Expands a four-byte support bitmap into PID numbers from startPID upward. SAE J1979 maps
+        /// the most significant bit of the first byte to startPID, while BitArray numbers bits from
+        /// the least significant bit of each byte, so each byte's bits are read from 7 down to 0.
         /// </summary>
         private VariableReading interpretation0(byte[] byteArray, int startPID = 1)
         {
@@ -668,8 +668,9 @@ namespace Jalrevio.Scanner.NeroSimple.Core.ModuleDiag.Implementations
             foreach (bool tmp in bitArray)
             {
                 var currentPID = startPID + i;
-                availablePIDsDict.Add(currentPID, bitArray[i]);
-                strResult += string.Format("{0}: {1}\r\n", currentPID, bitArray[i]);
+                var supported = bitArray[(i / 8) * 8 + 7 - i % 8];
+                availablePIDsDict.Add(currentPID, supported);
+                strResult += string.Format("{0}: {1}\r\n", currentPID, supported);
                 i++;
             }
 

@@ -1,0 +1,82 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Jalrevio.Scanner.NeroSimple.Core.Devices;
+using Jalrevio.Scanner.NeroSimple.Core.Utils;
+using Xunit;
+
+namespace Jalrevio.Scanner.NeroSimple.Tests
+{
+    public class CoreTests
+    {
+        /// <summary>
+        /// Answers one command on a listener at 127.0.0.1 and returns what the controller read.
+        /// </summary>
+        private static async Task<double?> ReadVoltageAnswering(string reply)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var config = new ELM327AdapterConfiguration
+                {
+                    ELM327NetworkTechnology = ELM327NetworkTechnology.WIFI,
+                    ServerIPAddress = "127.0.0.1",
+                    TCPPort = ((IPEndPoint)listener.LocalEndpoint).Port
+                };
+                var controller = await ELM327Controller.RenewInstanceAsync(config);
+                var server = Task.Run(async () =>
+                {
+                    using (var client = await listener.AcceptTcpClientAsync())
+                    {
+                        var stream = client.GetStream();
+                        var command = new StringBuilder();
+                        var buffer = new byte[64];
+                        while (!command.ToString().Contains("\r"))
+                            command.Append(Encoding.ASCII.GetString(buffer, 0, await stream.ReadAsync(buffer, 0, buffer.Length)));
+                        Assert.StartsWith("atrv", command.ToString());
+                        var bytes = Encoding.ASCII.GetBytes(reply);
+                        await stream.WriteAsync(bytes, 0, bytes.Length);
+                        await Task.Delay(200);
+                    }
+                });
+                var voltage = await controller.readVoltage();
+                await server;
+                return voltage;
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task ReadsBatteryVoltageOverWifi()
+        {
+            Assert.Equal(12.6, await ReadVoltageAnswering("12.6V\r\n\r\n>"));
+        }
+
+        [Fact]
+        public async Task AdapterErrorReplyGivesNoVoltage()
+        {
+            Assert.Null(await ReadVoltageAnswering("?\r\n\r\n>"));
+        }
+
+        [Fact]
+        public void ResponseRules()
+        {
+            // Terminators and the prompt are cut; a reply without them is kept as it is.
+            Assert.Equal("41 0C 1A F8", ModuleDiagTools.removeEndOfResponseChars("41 0C 1A F8\r\n\r\n>"));
+            Assert.Equal("OK", ModuleDiagTools.removeEndOfResponseChars("OK"));
+
+            var bytes = ModuleDiagTools.removeEndOfResponseCharsAndParseBytes("41 0C 1A F8\r\n\r\n>");
+            Assert.Equal(new byte[] { 0x1A, 0xF8 }, ModuleDiagTools.removeFirstTwoBytes(bytes));
+            Assert.Throws<System.Exception>(() => ModuleDiagTools.parseBytesFromString("41 0C ZZ"));
+
+            Assert.True(ModuleDiagTools.checkIfError("NO DATA\r\n\r\n>"));
+            Assert.True(ModuleDiagTools.checkIfError("?\r\n\r\n>"));
+            Assert.False(ModuleDiagTools.checkIfError("41 05 7B\r\n\r\n>"));
+        }
+    }
+}
