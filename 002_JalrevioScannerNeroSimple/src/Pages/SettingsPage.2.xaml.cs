@@ -107,7 +107,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
             {
                 var button = new Button
                 {
-                    FontFamily = (string)appResources["MaterialFontFamily"],
+                    FontFamily = (OnPlatform<string>)appResources["MaterialFontFamily"],
                     Text = "",
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,
@@ -164,7 +164,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
             AddHeader(BluetoothOptionsGrid, AppResources.SettingsBluetooth);
             DefaultBluetoothDeviceLabel = new Label
             {
-                FontFamily = (string)appResources["MaterialFontFamily"],
+                FontFamily = (OnPlatform<string>)appResources["MaterialFontFamily"],
                 Text = "",
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,

@@ -49,19 +49,19 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
             AppVersionLabel.BindingContext = spvm;
             OBDResponseReadingTimeSwitch.BindingContext = spvm;
 
-            // These bindings are OneWay, so they only push view-model values into the controls.
-            // Typing in an entry does not write back through them.
-            ServerAddressEntry.SetBinding(Entry.TextProperty, "serverAddress", BindingMode.OneWay);
-            TCPPortEntry.SetBinding(Entry.TextProperty, "TCPPort", BindingMode.OneWay);
-            CoolingTempEntry.SetBinding(Entry.TextProperty, "CoolingTempWarningString", BindingMode.OneWay);
-            MaxBatteryVoltsEntry.SetBinding(Entry.TextProperty, "MaxBatteryVoltsString", BindingMode.OneWay);
-            MinBatteryVoltsEntry.SetBinding(Entry.TextProperty, "MinBatteryVoltsString", BindingMode.OneWay);
-            MaxOxygenSensorVoltsEntry.SetBinding(Entry.TextProperty, "MaxOxygenSensorVoltsString", BindingMode.OneWay);
-            MinOxygenSensorVoltsEntry.SetBinding(Entry.TextProperty, "MinOxygenSensorVoltsString", BindingMode.OneWay);
-            FlashingLiveDataSelectionButton.SetBinding(Switch.IsToggledProperty, "FlashingLiveDataSelectionButtons", BindingMode.OneWay);
+            // These bindings are TwoWay: what the user types or toggles reaches the view model,
+            // which OnDisappearing saves.
+            ServerAddressEntry.SetBinding(Entry.TextProperty, "serverAddress", BindingMode.TwoWay);
+            TCPPortEntry.SetBinding(Entry.TextProperty, "TCPPort", BindingMode.TwoWay);
+            CoolingTempEntry.SetBinding(Entry.TextProperty, "CoolingTempWarningString", BindingMode.TwoWay);
+            MaxBatteryVoltsEntry.SetBinding(Entry.TextProperty, "MaxBatteryVoltsString", BindingMode.TwoWay);
+            MinBatteryVoltsEntry.SetBinding(Entry.TextProperty, "MinBatteryVoltsString", BindingMode.TwoWay);
+            MaxOxygenSensorVoltsEntry.SetBinding(Entry.TextProperty, "MaxOxygenSensorVoltsString", BindingMode.TwoWay);
+            MinOxygenSensorVoltsEntry.SetBinding(Entry.TextProperty, "MinOxygenSensorVoltsString", BindingMode.TwoWay);
+            FlashingLiveDataSelectionButton.SetBinding(Switch.IsToggledProperty, "FlashingLiveDataSelectionButtons", BindingMode.TwoWay);
 
             AppVersionLabel.SetBinding(Label.TextProperty, "AppVersion", BindingMode.OneWay);
-            OBDResponseReadingTimeSwitch.SetBinding(Switch.IsToggledProperty, "IsResponseReadingSpeedSlow", BindingMode.OneWay);
+            OBDResponseReadingTimeSwitch.SetBinding(Switch.IsToggledProperty, "IsResponseReadingSpeedSlow", BindingMode.TwoWay);
 
 
             _tapGestureRecognizer = new TapGestureRecognizer();
