@@ -141,9 +141,9 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
             var selectedVariables = (viewModel.selectableVariableList?.Where(v => v.selected) ?? Enumerable.Empty<SelectableVariable>()).Select(v => v.variable).ToList();
 
             if (selectedVariables.Count == 0)
-                await DisplayAlert(AppResources.INFO, AppResources.OscilloscopeNoVariablesMessage_1 + AppResources.OscilloscopeNoVariablesMessage_2, AppResources.OK);
+                await DisplayAlert(AppResources.INFO, AppResources.OscilloscopeNoVariablesMessage_1 + " " + AppResources.OscilloscopeNoVariablesMessage_2, AppResources.OK);
             else if (selectedVariables.Count > 1)
-                await DisplayAlert(AppResources.INFO, AppResources.OscilloscopeTooManyVariablesMessage_1 + selectedVariables.Count + AppResources.OscilloscopeTooManyVariablesMessage_2 + AppResources.OscilloscopeTooManyVariablesMessage_3, AppResources.OK);
+                await DisplayAlert(AppResources.INFO, AppResources.OscilloscopeTooManyVariablesMessage_1 + " 1 " + AppResources.OscilloscopeTooManyVariablesMessage_2 + " " + selectedVariables.Count + " " + AppResources.OscilloscopeTooManyVariablesMessage_3, AppResources.OK);
             else
                 await Navigation.PushAsync(new LineChartLiveDataPage(selectedVariables[0]));
         }
