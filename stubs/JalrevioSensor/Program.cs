@@ -1,0 +1,130 @@
+// Stand-in for a device: the Jalrevio add-on sensor (pressure, flow, alcohol, high pressure). It is
+// a TCP server on 127.0.0.1 that streams the sensor's 4-byte frames; the app reaches it over
+// Bluetooth, as a paired device (marked as the Jalrevio sensor) whose port is this one.
+//
+// Run:   dotnet run --project stubs/JalrevioSensor -- [port] [--pressure 2.5] [--flow 12.3]
+//            [--alcohol 27] [--highpressure 350] [--interval 200] [--no-console]
+// The port is 35001 when not given; 0 picks a free one. Values not given take those above. It runs
+// until Ctrl+C, "quit", or the end of standard input (with --no-console standard input is not read
+// and only Ctrl+C ends it).
+//
+// Console commands while running (standard input):
+//   set pressure 3.1     (or flow, alcohol, highpressure)
+//   garbage              send one stray byte, so the app's reader must find the frames again
+//   show;  help;  quit
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+
+namespace JalrevioSensor
+{
+    public class Program
+    {
+        public const int DefaultPort = 35001;
+
+        public static int Main(string[] args)
+        {
+            var port = DefaultPort;
+            var noConsole = false;
+            var values = new Dictionary<string, double>
+            {
+                { "pressure", 2.5 },
+                { "flow", 12.3 },
+                { "alcohol", 27 },
+                { "highpressure", 350 }
+            };
+            var interval = 200;
+
+            try
+            {
+                for (var i = 0; i < args.Length; i++)
+                {
+                    var arg = args[i];
+                    if (arg == "--no-console")
+                        noConsole = true;
+                    else if (arg == "--interval")
+                        interval = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                    else if (arg.StartsWith("--", StringComparison.Ordinal) && values.ContainsKey(arg.Substring(2).ToLowerInvariant()))
+                        values[arg.Substring(2).ToLowerInvariant()] = double.Parse(args[++i], CultureInfo.InvariantCulture);
+                    else if (!arg.StartsWith("--", StringComparison.Ordinal))
+                        port = int.Parse(arg, CultureInfo.InvariantCulture);
+                    else
+                        throw new FormatException("unknown option " + arg);
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is OverflowException)
+            {
+                Console.Error.WriteLine(e.Message);
+                Console.Error.WriteLine("usage: JalrevioSensor [port] [--pressure P] [--flow F] [--alcohol A] [--highpressure H] [--interval MS] [--no-console]");
+                return 2;
+            }
+
+            using (var server = new SensorServer(values["pressure"], values["flow"], values["alcohol"], values["highpressure"], port))
+            {
+                server.Interval = interval;
+                var stop = new ManualResetEventSlim();
+                Console.CancelKeyPress += (sender, e) =>
+                {
+                    e.Cancel = true;
+                    stop.Set();
+                };
+
+                server.Start();
+                Console.Error.WriteLine(server.Describe());
+
+                if (!noConsole)
+                {
+                    var consoleThread = new Thread(() => RunConsole(server, stop)) { IsBackground = true };
+                    consoleThread.Start();
+                }
+
+                stop.Wait();
+                server.Stop();
+            }
+            return 0;
+        }
+
+        private static void RunConsole(SensorServer server, ManualResetEventSlim stop)
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
+                    continue;
+
+                try
+                {
+                    switch (words[0].ToLowerInvariant())
+                    {
+                        case "set":
+                            server.SetValue(words[1], double.Parse(words[2], CultureInfo.InvariantCulture));
+                            Console.Error.WriteLine(server.Describe());
+                            break;
+                        case "garbage":
+                            server.SendGarbageOnce();
+                            break;
+                        case "show":
+                            Console.Error.WriteLine(server.Describe());
+                            break;
+                        case "quit":
+                        case "exit":
+                            stop.Set();
+                            return;
+                        default:
+                            Console.Error.WriteLine("commands: set pressure|flow|alcohol|highpressure VALUE, garbage, show, quit");
+                            break;
+                    }
+                }
+                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException)
+                {
+                    Console.Error.WriteLine("? " + e.Message);
+                }
+            }
+
+            // End of standard input.
+            stop.Set();
+        }
+    }
+}
