@@ -12,7 +12,7 @@ using Xamarin.Forms.Platform.Android;
 
 namespace Jalrevio.Scanner.NeroSimple.Droid
 {
-    [Activity(Label = "Nero OBDII Scanner", Icon = "@mipmap/PlanaIcon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    [Activity(Label = "Nero OBDII Scanner", MainLauncher = true, Icon = "@mipmap/PlanaIcon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
     public class MainActivity : FormsAppCompatActivity
     {
         protected override void OnCreate(Bundle savedInstanceState)
