@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Elm327Adapter;
+using JalrevioSensor;
+using Jalrevio.Scanner.NeroSimple.CustomViews;
+using Jalrevio.Scanner.NeroSimple.Resources.Localization;
+using OxyPlot.Series;
+using OxyPlot.Xamarin.Forms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Jalrevio.Scanner.NeroSimple.Tests
+{
+    public class SpecialFunctionsAndSensorTests
+    {
+        private const string PlayPause = "\U000F040E";
+
+        private static string CarFile(string name) => Path.Combine(AppContext.BaseDirectory, "cars", name);
+
+        [Fact]
+        public void BatteryPlotsAtrvWithSettingsLimitsAndPauses()
+        {
+            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var app = new AppSession())
+            {
+                adapter.Start();
+                app.Type(AppResources.BatteryTestFunction, 2, "13");
+                app.Type(AppResources.BatteryTestFunction, 4, "10");
+                OpenSpecialFunction(app, adapter.Port, AppResources.BatteryTest);
+                app.Answer(AppResources.BatteryTest, "1");
+
+                Assert.True(app.Screen.WaitFor(", 14.1)", AppSession.Wait), app.Screen.Render());
+                var series = app.Screen.OnMainThread(() => (ThreeColorLineSeries)app.Screen.CurrentPage.FindByName<PlotView>("oxyLinePlotView").Model.Series[0]);
+                Assert.Equal((13.0, 10.0), (series.LimitHi, series.LimitLo));
+                AssertPlayPause(app, () => series.Points.Last().X);
+                Assert.Empty(app.Screen.Errors);
+            }
+        }
+
+        [Fact]
+        public void BatteryReplyWithoutVoltageShowsReadError()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            _ = ServeWithoutVoltage(listener, new Elm327(Car.Load(CarFile("can-car.txt"))));
+            try
+            {
+                using (var app = new AppSession())
+                {
+                    OpenSpecialFunction(app, ((IPEndPoint)listener.LocalEndpoint).Port, AppResources.BatteryTest);
+                    app.Answer(AppResources.BatteryTest, "1");
+                    Assert.Equal(AppResources.BatteryVoltageReadError, app.Answer(AppResources.INFO, "1").Message);
+                }
+            }
+            finally { listener.Stop(); }
+        }
+
+        [Fact]
+        public void CoolantWatchTurnsRedAndBeepsAboveWarning()
+        {
+            var console = Console.Out;
+            var speaker = new StringWriter();
+            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var app = new AppSession())
+            {
+                Console.SetOut(TextWriter.Synchronized(speaker));
+                try
+                {
+                    adapter.Start();
+                    app.Type(AppResources.CoolingSystemWarningTemperature, 1, "100");
+                    OpenSpecialFunction(app, adapter.Port, AppResources.CoolingSystemTemperatureMonitoring);
+                    Assert.Contains("100°C", app.Answer(AppResources.CoolantTemperatureMonitoring, "1").Message);
+                    Assert.True(app.Screen.WaitFor("label \"83.00 °C\"", AppSession.Wait), app.Screen.Render());
+                    Func<Color> frame = () => app.Screen.OnMainThread(() =>
+                        ((CustomLiveDataDashboardView)((Grid)((ContentPage)app.Screen.CurrentPage).Content).Children[0]).FrameBackgroundColor);
+                    Assert.Equal(Color.White, frame());
+
+                    Thread.Sleep(1500); // the welcome beep is over
+                    speaker.GetStringBuilder().Clear();
+                    adapter.SetPid(0x05, new byte[] { 0xA0 }); // 120 °C
+                    Assert.True(app.Screen.WaitFor(() => frame() == Color.Red, AppSession.Wait), app.Screen.Render());
+                    Assert.True(app.Screen.WaitFor(() => speaker.ToString().Contains("[speaker] plays"), AppSession.Wait));
+
+                    adapter.SetPid(0x05, new byte[] { 0x8A }); // 98 °C, below 100 - 1
+                    Assert.True(app.Screen.WaitFor(() => frame() == Color.White, AppSession.Wait), app.Screen.Render());
+                    Assert.Empty(app.Screen.Errors);
+                }
+                finally { Console.SetOut(console); }
+            }
+        }
+
+        [Fact]
+        public void OxygenSensorPlotsChosenSensorWithSettingsLimits()
+        {
+            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var app = new AppSession())
+            {
+                adapter.Start();
+                app.Type(AppResources.OxygenSensorTestFunction, 2, "0.8");
+                app.Type(AppResources.OxygenSensorTestFunction, 4, "0.2");
+                OpenSpecialFunction(app, adapter.Port, AppResources.TestSensorOxygen);
+                app.Answer(AppResources.OxygenSensorVoltageTest, "1");
+
+                Assert.True(app.Screen.WaitFor("(8 items)", AppSession.Wait), app.Screen.Render());
+                Assert.True(app.Screen.WaitFor(", 0.45)", AppSession.Wait), app.Screen.Render()); // sensor 1: 0x5A / 200
+                app.Screen.Pick(app.Screen.Find("picker"), 1);
+                Assert.True(app.Screen.WaitFor(", 0.8)", AppSession.Wait), app.Screen.Render()); // sensor 2: 0xA0 / 200
+                Func<ThreeColorLineSeries> series = () => app.Screen.OnMainThread(() =>
+                    (ThreeColorLineSeries)app.Screen.CurrentPage.FindByName<PlotView>("oxyLinePlotView").Model.Series[0]);
+                Assert.Equal((0.8, 0.2), (series().LimitHi, series().LimitLo));
+                AssertPlayPause(app, () => series().Points.Last().X);
+                Assert.Empty(app.Screen.Errors);
+            }
+        }
+
+        [Fact]
+        public void JalrevioSensorGaugesPlotsPauseAndResync()
+        {
+            using (var sensor = new SensorServer(2.5, 12.3, 27, 350) { Log = TextWriter.Null })
+            {
+                sensor.Start();
+                using (var app = new AppSession("on\nJALREVIO 00:11:22:33:44:55 " + sensor.Port + "\n"))
+                {
+                    app.Tap(AppResources.BluetoothSelectedButon_Text);
+                    app.Screen.Pick(app.Screen.Find("picker"), 0);
+                    Assert.True(SpinWait.SpinUntil(() => app.Screen.Items().First(i => i.Contains(". switch")).EndsWith("switch on"), AppSession.Wait), app.Screen.Render());
+                    app.Screen.Back();
+                    app.WaitForPage("MainPage");
+                    app.Tap("\U000F00B2");
+                    Assert.Equal(AppResources.MPVMBluetoothConnected, app.Answer(AppResources.INFO, "1").Message);
+                    app.Tap(AppResources.JalrevioSensorRead);
+                    app.WaitForPage("JalrevioSensorReadingPage");
+
+                    foreach (var value in new[] { "2.50 bar", "12.30 L/min", "27.00 % alcohol", "350.00 bar" })
+                        Assert.True(app.Screen.WaitFor("label \"" + value + "\"", AppSession.Wait), app.Screen.Render());
+
+                    app.Tap("\U000F012A"); // title bar: plots
+                    foreach (var point in new[] { ", 2.5)", ", 12.3)", ", 27)", ", 350)" })
+                        Assert.True(app.Screen.WaitFor(point, AppSession.Wait), app.Screen.Render());
+
+                    Func<double> pressure = () => app.Screen.OnMainThread(() =>
+                        ((LineSeries)app.Screen.CurrentPage.FindByName<PlotView>("PressureOxyLinePlotView").Model.Series[0]).Points.Last().Y);
+                    app.Tap(PlayPause);
+                    sensor.SetValue("pressure", 3.1);
+                    Thread.Sleep(1000);
+                    Assert.Equal(2.5, pressure());
+                    app.Tap(PlayPause);
+                    Assert.True(app.Screen.WaitFor(() => pressure() == 3.1, AppSession.Wait), app.Screen.Render());
+
+                    // A stray byte: the reader resyncs and later values still arrive.
+                    sensor.SendGarbageOnce();
+                    Func<string> history = () => app.Screen.OnMainThread(() => app.Screen.CurrentPage.FindByName<Label>("messageHistoryLabel").Text);
+                    Assert.True(app.Screen.WaitFor(() => history().Contains("attempting to sync"), AppSession.Wait), history());
+                    sensor.SetValue("flow", 7.5);
+                    Assert.True(app.Screen.WaitFor(", 7.5)", AppSession.Wait), app.Screen.Render());
+                    Assert.Empty(app.Screen.Errors);
+                }
+            }
+        }
+
+        /// <summary>From Settings: Wi-Fi to the adapter, connect to the ECU, open a special function.</summary>
+        private static void OpenSpecialFunction(AppSession app, int port, string function)
+        {
+            app.UseWifi(port);
+            Assert.True(app.Screen.WaitFor("label \"" + AppResources.Connected + "\"", AppSession.Wait), app.Screen.Render());
+            app.Tap(AppResources.connectToECUButton_Text);
+            Assert.True(app.Screen.WaitFor(() => !app.Screen.Render().Contains(AppResources.testsButton_Text + " \udb80\ude95\" (disabled)"), AppSession.Wait), app.Screen.Render());
+            app.Tap(AppResources.testsButton_Text);
+            app.Tap(function);
+        }
+
+        /// <summary>The play/pause button stops the plot's x from advancing and starts it again.</summary>
+        private static void AssertPlayPause(AppSession app, Func<double> lastX)
+        {
+            app.Tap(PlayPause);
+            Thread.Sleep(300);
+            var paused = lastX();
+            Thread.Sleep(700);
+            Assert.Equal(paused, lastX());
+            app.Tap(PlayPause);
+            Assert.True(app.Screen.WaitFor(() => lastX() > paused, AppSession.Wait), app.Screen.Render());
+        }
+
+        /// <summary>An adapter that answers as the stand-in does, but ATRV with no voltage (just "OK").</summary>
+        private static async Task ServeWithoutVoltage(TcpListener listener, Elm327 elm)
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = await listener.AcceptTcpClientAsync(); } catch (Exception) { return; }
+                _ = Task.Run(async () =>
+                {
+                    using (client)
+                    {
+                        var stream = client.GetStream();
+                        var buffer = new byte[256];
+                        var command = new StringBuilder();
+                        int count;
+                        try
+                        {
+                            while ((count = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+                                foreach (var c in Encoding.ASCII.GetString(buffer, 0, count))
+                                {
+                                    if (c != '\r') { if (c >= ' ') command.Append(c); continue; }
+                                    var reply = command.ToString().Trim().ToUpperInvariant() == "ATRV" ? "OK\r\n\r\n>" : elm.Execute(command.ToString());
+                                    command.Clear();
+                                    var bytes = Encoding.ASCII.GetBytes(reply);
+                                    await stream.WriteAsync(bytes, 0, bytes.Length);
+                                }
+                        }
+                        catch (IOException) { }
+                    }
+                });
+            }
+        }
+    }
+}
