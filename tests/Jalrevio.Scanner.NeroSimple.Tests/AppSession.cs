@@ -55,7 +55,6 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         public void UseWifi(int port)
         {
             Tap(AppResources.WifiSelectedButon_Text);
-            Screen.Type(Screen.Find("entry \"192.168.0.10\""), "127.0.0.1");
             Screen.Type(Screen.Find("entry \"35000\""), port.ToString());
             Screen.Back();
             WaitForPage("MainPage");

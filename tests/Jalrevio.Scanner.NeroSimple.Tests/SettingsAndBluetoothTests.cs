@@ -56,7 +56,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         {
             using (var app = new AppSession("on\nOBDII " + Address + " 1\n"))
             {
-                TypeInto(app, "entry \"192.168.0.10\"", "10.0.0.7");
+                TypeInto(app, "entry \"127.0.0.1\"", "127.0.0.2");
                 TypeInto(app, "entry \"35000\"", "35123");
                 TypeInto(app, "entry \"95\"", "101");
                 TypeInto(app, "entry \"12\"", "13.5");
@@ -76,11 +76,11 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                 SwitchAfter(app, AppResources.FlashingButtons, "off");
                 SwitchAfter(app, AppResources.SlowModeToLowQualityAdapters, "on");
                 app.Tap(AppResources.WifiSelectedButon_Text);
-                Shows(app, "entry \"10.0.0.7\"", "entry \"35123\"");
+                Shows(app, "entry \"127.0.0.2\"", "entry \"35123\"");
 
                 app.Tap(AppResources.RestoreToRecommendedValues);
                 Alert(app, AppResources.Reset, AppResources.OverrideSettingsMessage, AppResources.Yes);
-                Shows(app, "entry \"192.168.0.10\"", "entry \"35000\"", "entry \"95\"", "entry \"12\"", "entry \"9\"", "entry \"0.9\"", "entry \"0.1\"");
+                Shows(app, "entry \"127.0.0.1\"", "entry \"35000\"", "entry \"95\"", "entry \"12\"", "entry \"9\"", "entry \"0.9\"", "entry \"0.1\"");
                 Assert.Empty(app.Screen.Errors);
             }
         }

@@ -207,7 +207,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
 
                 spvm.NetworkTechnology = ELM327NetworkTechnology.WIFI;
 
-                spvm.serverAddress = "192.168.0.10";
+                spvm.serverAddress = Core.Utils.Constants.WifiServerAddressValue;
                 spvm.TCPPort = 35000.ToString();
                 spvm.SelectedBluetoothDevice = new BondedBluetoothDevice { Name = "V-LINK", Address = "00:00:5E:00:53:01" };
             }

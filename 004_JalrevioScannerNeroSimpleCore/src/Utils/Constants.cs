@@ -148,9 +148,10 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Utils
 
         public const String WifiServerAddressKeyName = "serverAddress";
         /// <summary>
-        /// Default adapter endpoint for the Wi-Fi link, paired with WifiTCPPortValue.
+        /// Default adapter endpoint for the Wi-Fi link, paired with WifiTCPPortValue. The
+        /// JALREVIO_ELM327_ADDRESS setting, where the platform gives one, points it elsewhere.
         /// </summary>
-        public const String WifiServerAddressValue = "192.168.0.10";
+        public static String WifiServerAddressValue => Environment.GetEnvironmentVariable("JALREVIO_ELM327_ADDRESS") ?? "192.168.0.10";
 
         public const String WifiTCPPortKeyName = "TCPPort";
         public const int WifiTCPPortValue = 35000;

@@ -16,6 +16,7 @@ namespace AndroidStandIn
     {
         public const string DataDirVariable = "JALREVIO_DATA_DIR";
         public const string BluetoothFileVariable = "JALREVIO_BLUETOOTH_FILE";
+        public const string AdapterAddressVariable = "JALREVIO_ELM327_ADDRESS";
 
         /// <summary>The app's data folder (absolute).</summary>
         public static string DataDir { get; private set; }
@@ -39,6 +40,9 @@ namespace AndroidStandIn
             DataDir = Path.GetFullPath(dataDir ?? DefaultDataDir());
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataDir);
+            // The adapter's default Wi-Fi address points at this machine, where its stand-in listens.
+            if (string.IsNullOrWhiteSpace(Environment.GetEnvironmentVariable(AdapterAddressVariable)))
+                Environment.SetEnvironmentVariable(AdapterAddressVariable, "127.0.0.1");
             var bt = Environment.GetEnvironmentVariable(BluetoothFileVariable);
             BluetoothFile = string.IsNullOrWhiteSpace(bt) ? Path.Combine(DataDir, "bluetooth.txt") : Path.GetFullPath(bt);
         }
