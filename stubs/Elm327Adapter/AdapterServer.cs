@@ -1,32 +1,23 @@
 // Stand-in for a device: the ELM327 adapter's Wi-Fi side, a TCP server on 127.0.0.1. Each client
 // is served until it closes; several may connect one after another (or at once), all talking to
 // the same adapter. A command ends at CR; LF and other control characters are ignored.
-using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Stubs;
 
 namespace Elm327Adapter
 {
-    public class AdapterServer : IDisposable
+    public class AdapterServer : LoopbackServer
     {
-        private readonly int requestedPort;
-        private readonly List<TcpClient> clients = new List<TcpClient>();
-        private TcpListener listener;
-        private CancellationTokenSource cancellation;
-        private int clientCount;
-
         /// <param name="car">The car the adapter is plugged into.</param>
         /// <param name="port">Port on 127.0.0.1; 0 picks a free one (read it from Port after Start).</param>
         public AdapterServer(Car car, int port = 0)
+            : base(port)
         {
             Adapter = new Elm327(car);
-            requestedPort = port;
         }
 
         public AdapterServer(string carFilePath, int port = 0)
@@ -37,50 +28,6 @@ namespace Elm327Adapter
         public Car Car => Adapter.Car;
 
         public Elm327 Adapter { get; }
-
-        /// <summary>
-        /// The port listened on; known after Start.
-        /// </summary>
-        public int Port { get; private set; }
-
-        /// <summary>
-        /// Where commands and replies are logged; Console.Error by default, TextWriter.Null for none.
-        /// </summary>
-        public TextWriter Log { get; set; } = Console.Error;
-
-        public void Start()
-        {
-            if (listener != null)
-                return;
-
-            cancellation = new CancellationTokenSource();
-            listener = new TcpListener(IPAddress.Loopback, requestedPort);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            WriteLog(string.Format("ELM327 stand-in for {0} listening on 127.0.0.1:{1}", Car.Name, Port));
-            _ = AcceptLoopAsync(listener, cancellation.Token);
-        }
-
-        public void Stop()
-        {
-            if (listener == null)
-                return;
-
-            cancellation.Cancel();
-            listener.Stop();
-            listener = null;
-            lock (clients)
-            {
-                foreach (var client in clients)
-                    client.Close();
-                clients.Clear();
-            }
-        }
-
-        public void Dispose()
-        {
-            Stop();
-        }
 
         /// <summary>
         /// Changes a mode 01 PID's data bytes while running, e.g. SetPid(0x05, new byte[] { 0xA0 })
@@ -111,89 +58,37 @@ namespace Elm327Adapter
             Car.SetPendingCodes(codes);
         }
 
-        private async Task AcceptLoopAsync(TcpListener server, CancellationToken token)
-        {
-            while (!token.IsCancellationRequested)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await server.AcceptTcpClientAsync(token);
-                }
-                catch (Exception) when (token.IsCancellationRequested)
-                {
-                    return;
-                }
-                catch (SocketException)
-                {
-                    return;
-                }
+        protected override string Title => "ELM327 stand-in for " + Car.Name;
 
-                lock (clients)
-                {
-                    clients.Add(client);
-                }
-                var id = Interlocked.Increment(ref clientCount);
-                _ = ServeAsync(client, id, token);
-            }
-        }
-
-        private async Task ServeAsync(TcpClient client, int id, CancellationToken token)
+        protected override async Task ServeAsync(TcpClient client, int id, CancellationToken token)
         {
             WriteLog(string.Format("[{0}] client connected", id));
-            try
+            var stream = client.GetStream();
+            var buffer = new byte[256];
+            var command = new StringBuilder();
+            while (!token.IsCancellationRequested)
             {
-                var stream = client.GetStream();
-                var buffer = new byte[256];
-                var command = new StringBuilder();
-                while (!token.IsCancellationRequested)
-                {
-                    var count = await stream.ReadAsync(buffer, 0, buffer.Length, token);
-                    if (count == 0)
-                        break;
+                var count = await stream.ReadAsync(buffer, 0, buffer.Length, token);
+                if (count == 0)
+                    break;
 
-                    for (var i = 0; i < count; i++)
+                for (var i = 0; i < count; i++)
+                {
+                    var c = (char)buffer[i];
+                    if (c == '\r')
                     {
-                        var c = (char)buffer[i];
-                        if (c == '\r')
-                        {
-                            var reply = Adapter.Respond(command.ToString(), out var lines);
-                            WriteLog(string.Format("[{0}] -> {1}", id, command));
-                            WriteLog(string.Format("[{0}] <- {1}", id, string.Join(" | ", lines.Where(line => line.Length > 0).Select(line => line.TrimEnd()))));
-                            command.Clear();
-                            var bytes = Encoding.ASCII.GetBytes(reply);
-                            await stream.WriteAsync(bytes, 0, bytes.Length, token);
-                        }
-                        else if (c >= ' ' && c < 0x7F)
-                        {
-                            command.Append(c);
-                        }
+                        var reply = Adapter.Respond(command.ToString(), out var lines);
+                        WriteLog(string.Format("[{0}] -> {1}", id, command));
+                        WriteLog(string.Format("[{0}] <- {1}", id, string.Join(" | ", lines.Where(line => line.Length > 0).Select(line => line.TrimEnd()))));
+                        command.Clear();
+                        var bytes = Encoding.ASCII.GetBytes(reply);
+                        await stream.WriteAsync(bytes, 0, bytes.Length, token);
+                    }
+                    else if (c >= ' ' && c < 0x7F)
+                    {
+                        command.Append(c);
                     }
                 }
-            }
-            catch (Exception e) when (e is IOException || e is SocketException || e is OperationCanceledException || e is ObjectDisposedException)
-            {
-            }
-            finally
-            {
-                lock (clients)
-                {
-                    clients.Remove(client);
-                }
-                client.Close();
-                WriteLog(string.Format("[{0}] client closed", id));
-            }
-        }
-
-        private void WriteLog(string text)
-        {
-            var log = Log;
-            if (log == null)
-                return;
-            lock (log)
-            {
-                log.WriteLine(text);
-                log.Flush();
             }
         }
     }

@@ -39,7 +39,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Threading;
 
 namespace Elm327Adapter
 {
@@ -73,82 +72,43 @@ namespace Elm327Adapter
 
             using (var server = new AdapterServer(car, port))
             {
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (sender, e) =>
-                {
-                    e.Cancel = true;
-                    stop.Set();
-                };
-
-                server.Start();
-                Console.Error.WriteLine(car.Describe());
-
-                if (!noConsole)
-                {
-                    var consoleThread = new Thread(() => RunConsole(server, stop)) { IsBackground = true };
-                    consoleThread.Start();
-                }
-
-                stop.Wait();
-                server.Stop();
+                server.RunFromConsole(car.Describe(), noConsole, words => RunCommand(server, words));
             }
             return 0;
         }
 
-        private static void RunConsole(AdapterServer server, ManualResetEventSlim stop)
+        private static void RunCommand(AdapterServer server, string[] words)
         {
-            string line;
-            while ((line = Console.ReadLine()) != null)
+            switch (words[0].ToLowerInvariant())
             {
-                var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0)
-                    continue;
-
-                try
-                {
-                    switch (words[0].ToLowerInvariant())
-                    {
-                        case "set":
-                            var bytes = Car.ParseHexBytes(words.Skip(1));
-                            server.SetPid(bytes[0], bytes.Skip(1).ToArray());
-                            Console.Error.WriteLine("PID {0:X2} = {1}", bytes[0], Elm327.FormatBytes(bytes.Skip(1)).TrimEnd());
-                            break;
-                        case "remove":
-                            server.RemovePid(Car.ParseHexBytes(words.Skip(1))[0]);
-                            Console.Error.WriteLine("removed");
-                            break;
-                        case "stored":
-                            server.SetStoredCodes(words.Skip(1).ToArray());
-                            Console.Error.WriteLine("stored: " + string.Join(" ", server.Car.StoredCodes));
-                            break;
-                        case "pending":
-                            server.SetPendingCodes(words.Skip(1).ToArray());
-                            Console.Error.WriteLine("pending: " + string.Join(" ", server.Car.PendingCodes));
-                            break;
-                        case "voltage":
-                            server.SetVoltage(double.Parse(words[1], CultureInfo.InvariantCulture));
-                            Console.Error.WriteLine("battery " + server.Car.Voltage.ToString("0.0", CultureInfo.InvariantCulture) + " V");
-                            break;
-                        case "show":
-                            Console.Error.WriteLine(server.Car.Describe());
-                            break;
-                        case "quit":
-                        case "exit":
-                            stop.Set();
-                            return;
-                        default:
-                            Console.Error.WriteLine("commands: set PP BB [BB..], remove PP, stored CODES, pending CODES, voltage V, show, quit");
-                            break;
-                    }
-                }
-                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException)
-                {
-                    Console.Error.WriteLine("? " + e.Message);
-                }
+                case "set":
+                    var bytes = Car.ParseHexBytes(words.Skip(1));
+                    server.SetPid(bytes[0], bytes.Skip(1).ToArray());
+                    Console.Error.WriteLine("PID {0:X2} = {1}", bytes[0], Elm327.FormatBytes(bytes.Skip(1)).TrimEnd());
+                    break;
+                case "remove":
+                    server.RemovePid(Car.ParseHexBytes(words.Skip(1))[0]);
+                    Console.Error.WriteLine("removed");
+                    break;
+                case "stored":
+                    server.SetStoredCodes(words.Skip(1).ToArray());
+                    Console.Error.WriteLine("stored: " + string.Join(" ", server.Car.StoredCodes));
+                    break;
+                case "pending":
+                    server.SetPendingCodes(words.Skip(1).ToArray());
+                    Console.Error.WriteLine("pending: " + string.Join(" ", server.Car.PendingCodes));
+                    break;
+                case "voltage":
+                    server.SetVoltage(double.Parse(words[1], CultureInfo.InvariantCulture));
+                    Console.Error.WriteLine("battery " + server.Car.Voltage.ToString("0.0", CultureInfo.InvariantCulture) + " V");
+                    break;
+                case "show":
+                    Console.Error.WriteLine(server.Car.Describe());
+                    break;
+                default:
+                    Console.Error.WriteLine("commands: set PP BB [BB..], remove PP, stored CODES, pending CODES, voltage V, show, quit");
+                    break;
             }
-
-            // End of standard input.
-            stop.Set();
         }
     }
 }

@@ -15,7 +15,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Threading;
 
 namespace JalrevioSensor
 {
@@ -63,68 +62,29 @@ namespace JalrevioSensor
             using (var server = new SensorServer(values["pressure"], values["flow"], values["alcohol"], values["highpressure"], port))
             {
                 server.Interval = interval;
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (sender, e) =>
-                {
-                    e.Cancel = true;
-                    stop.Set();
-                };
-
-                server.Start();
-                Console.Error.WriteLine(server.Describe());
-
-                if (!noConsole)
-                {
-                    var consoleThread = new Thread(() => RunConsole(server, stop)) { IsBackground = true };
-                    consoleThread.Start();
-                }
-
-                stop.Wait();
-                server.Stop();
+                server.RunFromConsole(server.Describe(), noConsole, words => RunCommand(server, words));
             }
             return 0;
         }
 
-        private static void RunConsole(SensorServer server, ManualResetEventSlim stop)
+        private static void RunCommand(SensorServer server, string[] words)
         {
-            string line;
-            while ((line = Console.ReadLine()) != null)
+            switch (words[0].ToLowerInvariant())
             {
-                var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0)
-                    continue;
-
-                try
-                {
-                    switch (words[0].ToLowerInvariant())
-                    {
-                        case "set":
-                            server.SetValue(words[1], double.Parse(words[2], CultureInfo.InvariantCulture));
-                            Console.Error.WriteLine(server.Describe());
-                            break;
-                        case "garbage":
-                            server.SendGarbageOnce();
-                            break;
-                        case "show":
-                            Console.Error.WriteLine(server.Describe());
-                            break;
-                        case "quit":
-                        case "exit":
-                            stop.Set();
-                            return;
-                        default:
-                            Console.Error.WriteLine("commands: set pressure|flow|alcohol|highpressure VALUE, garbage, show, quit");
-                            break;
-                    }
-                }
-                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException)
-                {
-                    Console.Error.WriteLine("? " + e.Message);
-                }
+                case "set":
+                    server.SetValue(words[1], double.Parse(words[2], CultureInfo.InvariantCulture));
+                    Console.Error.WriteLine(server.Describe());
+                    break;
+                case "garbage":
+                    server.SendGarbageOnce();
+                    break;
+                case "show":
+                    Console.Error.WriteLine(server.Describe());
+                    break;
+                default:
+                    Console.Error.WriteLine("commands: set pressure|flow|alcohol|highpressure VALUE, garbage, show, quit");
+                    break;
             }
-
-            // End of standard input.
-            stop.Set();
         }
     }
 }

@@ -7,15 +7,14 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using Stubs;
 
 namespace JalrevioSensor
 {
-    public class SensorServer : IDisposable
+    public class SensorServer : LoopbackServer
     {
         public const byte StartByte = 3;
         public const byte PressureType = 80;
@@ -29,16 +28,11 @@ namespace JalrevioSensor
         public const byte GarbageByte = 0xEE;
 
         private readonly object sync = new object();
-        private readonly int requestedPort;
-        private readonly List<TcpClient> clients = new List<TcpClient>();
-        private TcpListener listener;
-        private CancellationTokenSource cancellation;
         private double pressure;
         private double flow;
         private double alcohol;
         private double highPressure;
         private int garbagePending;
-        private int clientCount;
 
         /// <param name="pressure">bar, 0 to 255.99</param>
         /// <param name="flow">L/min, 0 to 255.99</param>
@@ -46,28 +40,18 @@ namespace JalrevioSensor
         /// <param name="highPressure">bar, whole number 0 to 65535</param>
         /// <param name="port">Port on 127.0.0.1; 0 picks a free one (read it from Port after Start).</param>
         public SensorServer(double pressure, double flow, double alcohol, double highPressure, int port = 0)
+            : base(port)
         {
             this.pressure = pressure;
             this.flow = flow;
             this.alcohol = alcohol;
             this.highPressure = highPressure;
-            requestedPort = port;
         }
-
-        /// <summary>
-        /// The port listened on; known after Start.
-        /// </summary>
-        public int Port { get; private set; }
 
         /// <summary>
         /// Time between rounds of four frames, in milliseconds.
         /// </summary>
         public int Interval { get; set; } = 200;
-
-        /// <summary>
-        /// Where connections and changes are logged; Console.Error by default, TextWriter.Null for none.
-        /// </summary>
-        public TextWriter Log { get; set; } = Console.Error;
 
         public double Pressure
         {
@@ -126,40 +110,6 @@ namespace JalrevioSensor
             Interlocked.Exchange(ref garbagePending, 1);
         }
 
-        public void Start()
-        {
-            if (listener != null)
-                return;
-
-            cancellation = new CancellationTokenSource();
-            listener = new TcpListener(IPAddress.Loopback, requestedPort);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            WriteLog(string.Format("Jalrevio sensor stand-in listening on 127.0.0.1:{0}", Port));
-            _ = AcceptLoopAsync(listener, cancellation.Token);
-        }
-
-        public void Stop()
-        {
-            if (listener == null)
-                return;
-
-            cancellation.Cancel();
-            listener.Stop();
-            listener = null;
-            lock (clients)
-            {
-                foreach (var client in clients)
-                    client.Close();
-                clients.Clear();
-            }
-        }
-
-        public void Dispose()
-        {
-            Stop();
-        }
-
         /// <summary>
         /// One round: the four frames, 16 bytes.
         /// </summary>
@@ -211,79 +161,27 @@ namespace JalrevioSensor
                 Pressure, Flow, Alcohol, HighPressure, Interval);
         }
 
-        private async Task AcceptLoopAsync(TcpListener server, CancellationToken token)
-        {
-            while (!token.IsCancellationRequested)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await server.AcceptTcpClientAsync(token);
-                }
-                catch (Exception) when (token.IsCancellationRequested)
-                {
-                    return;
-                }
-                catch (SocketException)
-                {
-                    return;
-                }
+        protected override string Title => "Jalrevio sensor stand-in";
 
-                lock (clients)
-                {
-                    clients.Add(client);
-                }
-                var id = Interlocked.Increment(ref clientCount);
-                _ = StreamAsync(client, id, token);
-            }
-        }
-
-        private async Task StreamAsync(TcpClient client, int id, CancellationToken token)
+        protected override async Task ServeAsync(TcpClient client, int id, CancellationToken token)
         {
             WriteLog(string.Format("[{0}] client connected, streaming", id));
-            try
+            client.NoDelay = true;
+            var stream = client.GetStream();
+            while (!token.IsCancellationRequested && client.Connected)
             {
-                client.NoDelay = true;
-                var stream = client.GetStream();
-                while (!token.IsCancellationRequested && client.Connected)
+                var round = BuildRound();
+                if (Interlocked.Exchange(ref garbagePending, 0) == 1)
                 {
-                    var round = BuildRound();
-                    if (Interlocked.Exchange(ref garbagePending, 0) == 1)
-                    {
-                        var withGarbage = new byte[round.Length + 1];
-                        withGarbage[0] = GarbageByte;
-                        round.CopyTo(withGarbage, 1);
-                        round = withGarbage;
-                        WriteLog(string.Format("[{0}] sent a stray byte {1:X2}", id, GarbageByte));
-                    }
-
-                    await stream.WriteAsync(round, 0, round.Length, token);
-                    await Task.Delay(Interval, token);
+                    var withGarbage = new byte[round.Length + 1];
+                    withGarbage[0] = GarbageByte;
+                    round.CopyTo(withGarbage, 1);
+                    round = withGarbage;
+                    WriteLog(string.Format("[{0}] sent a stray byte {1:X2}", id, GarbageByte));
                 }
-            }
-            catch (Exception e) when (e is IOException || e is SocketException || e is OperationCanceledException || e is ObjectDisposedException)
-            {
-            }
-            finally
-            {
-                lock (clients)
-                {
-                    clients.Remove(client);
-                }
-                client.Close();
-                WriteLog(string.Format("[{0}] client closed", id));
-            }
-        }
 
-        private void WriteLog(string text)
-        {
-            var log = Log;
-            if (log == null)
-                return;
-            lock (log)
-            {
-                log.WriteLine(text);
-                log.Flush();
+                await stream.WriteAsync(round, 0, round.Length, token);
+                await Task.Delay(Interval, token);
             }
         }
     }
