@@ -1,8 +1,11 @@
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Jalrevio.Scanner.NeroSimple.Core.Devices;
+using Jalrevio.Scanner.NeroSimple.Core.ModuleDiag.Implementations;
 using Jalrevio.Scanner.NeroSimple.Core.Utils;
 using Xunit;
 
@@ -61,6 +64,24 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         public async Task AdapterErrorReplyGivesNoVoltage()
         {
             Assert.Null(await ReadVoltageAnswering("?\r\n\r\n>"));
+        }
+
+        [Fact]
+        public async Task SupportedVariablesFollowTheSupportBitmaps()
+        {
+            // SAE J1979 support bitmaps: the most significant bit of each range's first byte is
+            // its first PID.
+            using (var adapter = new Elm327Adapter.AdapterServer(Elm327Adapter.Car.Parse("protocol 6\n01 00 07 65 00\n05 7B\n0C 1A F8\n21 00 0C")) { Log = TextWriter.Null })
+            {
+                adapter.Start();
+                var config = new ELM327AdapterConfiguration { ELM327NetworkTechnology = ELM327NetworkTechnology.WIFI, ServerIPAddress = "127.0.0.1", TCPPort = adapter.Port };
+                var obdii = new OBDII { elm327Controller = await ELM327Controller.RenewInstanceAsync(config) };
+
+                Assert.True(await obdii.connectToECU());
+                var variables = await obdii.listAvailableVariablesAsync();
+
+                Assert.Equal(new[] { 1, 5, 12, 40, 41 }, variables.Select(v => v.Variable_Id).OrderBy(id => id));
+            }
         }
 
         [Fact]
