@@ -37,6 +37,19 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         private static int Points(AppSession app) => int.Parse(Regex.Match(app.Screen.Render(), @"(\d+) points").Groups[1].Value);
 
         [Fact]
+        public void LostAdapterStopsTheReadingsWithAMessage()
+        {
+            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var app = new AppSession())
+            {
+                Open(app, adapter, AppResources.readPIDVariableButton_Text, "LiveDataSelectionPage");
+                WaitForItems(app, "row \"Engine coolant temperature | 83.00 | °C\"");
+                adapter.Stop();
+                Assert.Equal(AppResources.ErrorReadingVariables, app.Answer(AppResources.INFO, AppResources.OK).Message);
+            }
+        }
+
+        [Fact]
         public void LiveDataSelectionAndGauges()
         {
             using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
