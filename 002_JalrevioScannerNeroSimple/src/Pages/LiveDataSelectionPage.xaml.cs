@@ -1,8 +1,10 @@
+using Jalrevio.Scanner.NeroSimple.Core.Models;
 using Jalrevio.Scanner.NeroSimple.Core.Utils;
 using Jalrevio.Scanner.NeroSimple.Resources.Localization;
 using Jalrevio.Scanner.NeroSimple.Utils;
 using Jalrevio.Scanner.NeroSimple.ViewModels;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -96,7 +98,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
 
             while (flashing && !ct.IsCancellationRequested)
             {
-                if (viewModel.selectableVariableList != null && viewModel.selectableVariableList.Any(v => v.selected))
+                if (SelectedVariables().Count > 0)
                 {
                     await Task.WhenAll(gaugesButton.FadeTo(0.0, 500), oscilloscopeButton.FadeTo(0.0, 500));
                     await Task.WhenAll(gaugesButton.FadeTo(1.0, 500), oscilloscopeButton.FadeTo(1.0, 500));
@@ -106,6 +108,11 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
                     await Task.Delay(500);
                 }
             }
+        }
+
+        private List<Variable> SelectedVariables()
+        {
+            return (viewModel.selectableVariableList?.Where(v => v.selected) ?? Enumerable.Empty<SelectableVariable>()).Select(v => v.variable).ToList();
         }
 
         private void viewModel_SelectableVariableUpdated(object sender, EventArgs e)
@@ -128,7 +135,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
 
         private async void gaugesButton_Clicked(object sender, EventArgs e)
         {
-            var selectedVariables = (viewModel.selectableVariableList?.Where(v => v.selected) ?? Enumerable.Empty<SelectableVariable>()).Select(v => v.variable).ToList();
+            var selectedVariables = SelectedVariables();
 
             if (selectedVariables.Count == 0)
                 await DisplayAlert(AppResources.INFO, AppResources.RadialGaugeNoVariablesMessage, AppResources.OK);
@@ -138,7 +145,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
 
         private async void oscilloscopeButton_Clicked(object sender, EventArgs e)
         {
-            var selectedVariables = (viewModel.selectableVariableList?.Where(v => v.selected) ?? Enumerable.Empty<SelectableVariable>()).Select(v => v.variable).ToList();
+            var selectedVariables = SelectedVariables();
 
             if (selectedVariables.Count == 0)
                 await DisplayAlert(AppResources.INFO, AppResources.OscilloscopeNoVariablesMessage_1 + " " + AppResources.OscilloscopeNoVariablesMessage_2, AppResources.OK);
