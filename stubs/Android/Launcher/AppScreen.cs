@@ -1,7 +1,7 @@
 // Stand-in for Android: the phone's screen. In place of Xamarin.Forms' Android renderers it shows
 // the current page as text (a numbered list of what is visible), takes the user's touches as
-// commands (tap, type, toggle, pick, back) and shows DisplayAlert/DisplayActionSheet/
-// DisplayPromptAsync dialogs until they are answered. It sends Appearing/Disappearing as pages are
+// commands (tap, type, toggle, pick, back) and shows DisplayAlert dialogs until they are
+// answered. It sends Appearing/Disappearing as pages are
 // shown and hidden, as the platform's page renderers do.
 using System;
 using System.Collections.Generic;
@@ -61,7 +61,7 @@ namespace AndroidStandIn
         /// <summary>The dialog on top (the one the user answers), or null.</summary>
         public ScreenAlert PendingAlert => OnMainThread(() => _alerts.LastOrDefault());
 
-        /// <summary>The page shown: the top of the navigation stack, modal pages first.</summary>
+        /// <summary>The page shown: the top of the navigation stack.</summary>
         public Page CurrentPage => OnMainThread(TopPage);
 
         /// <summary>Runs a function on the app's main thread (to look at Xamarin.Forms objects from a test).</summary>
@@ -98,17 +98,11 @@ namespace AndroidStandIn
             if (_alerts.Count > 0) return "A dialog is open: answer it first.";
             var main = _application?.MainPage;
             if (main == null) return "No page is shown.";
-            var modal = main.Navigation.ModalStack.LastOrDefault();
-            if (modal != null)
-            {
-                if (!modal.SendBackButtonPressed()) main.Navigation.PopModalAsync();
-                return "back";
-            }
             if (main.SendBackButtonPressed()) return "back";
             return "Back on the first page: on a phone Android would close the app here (type quit to leave).";
         });
 
-        /// <summary>Answers the dialog on top with a button's number (1, 2, ...) or text; for a prompt, the text entered (or the cancel button).</summary>
+        /// <summary>Answers the dialog on top with a button's number (1, 2, ...) or text.</summary>
         public string Answer(string answer) => OnMainThread(() =>
         {
             var alert = _alerts.LastOrDefault();
@@ -175,15 +169,11 @@ namespace AndroidStandIn
                 Activity?.OnPause();
                 Activity?.OnStop();
                 _application?.MainPage?.SendDisappearing();
-                foreach (var modal in _application?.MainPage?.Navigation.ModalStack.ToList() ?? new List<Page>())
-                    modal.SendDisappearing();
                 Activity?.OnDestroy();
             }
             finally
             {
                 MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-                MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
-                MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
                 _stopped = true;
                 RaiseChanged();
                 if (stopLooper) Looper.Post(() => Looper.Stop());
@@ -195,11 +185,7 @@ namespace AndroidStandIn
             if (_application != null) _application.PropertyChanged -= OnApplicationPropertyChanged;
             _application = application;
             application.PropertyChanged += OnApplicationPropertyChanged;
-            application.ModalPushed += (s, e) => { Hide(PageUnder(e.Modal)); Show(e.Modal); };
-            application.ModalPopped += (s, e) => { e.Modal.SendDisappearing(); Show(TopContainer()); };
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => Open(ScreenAlert.From(args)));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Open(ScreenAlert.From(args)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => Open(ScreenAlert.From(args)));
         }
 
         /// <summary>Shows Application.MainPage (after OnResume): it and its current page appear.</summary>
@@ -242,15 +228,6 @@ namespace AndroidStandIn
                 }
                 foreach (var child in nav.Navigation.NavigationStack) Enable(child);
             }
-            else if (page is MultiPage<Page> multi)
-            {
-                foreach (var child in multi.Children) Enable(child);
-            }
-            else if (page is FlyoutPage flyout)
-            {
-                if (flyout.Flyout != null) Enable(flyout.Flyout);
-                if (flyout.Detail != null) Enable(flyout.Detail);
-            }
         }
 
         private void OnPushed(object sender, NavigationEventArgs e)
@@ -274,31 +251,10 @@ namespace AndroidStandIn
             Show(((NavigationPage)sender).CurrentPage);
         }
 
-        private Page PageUnder(Page modal)
-        {
-            var main = _application?.MainPage;
-            var stack = main?.Navigation.ModalStack.ToList() ?? new List<Page>();
-            var i = stack.IndexOf(modal);
-            return i > 0 ? stack[i - 1] : main;
-        }
-
-        private Page TopContainer()
-        {
-            var main = _application?.MainPage;
-            return main?.Navigation.ModalStack.LastOrDefault() ?? main;
-        }
-
         private Page TopPage()
         {
-            var page = TopContainer();
-            while (page != null)
-            {
-                if (page is NavigationPage nav) page = nav.CurrentPage;
-                else if (page is MultiPage<Page> multi && multi.CurrentPage != null) page = multi.CurrentPage;
-                else if (page is FlyoutPage flyout && flyout.Detail != null) page = flyout.IsPresented ? flyout.Flyout : flyout.Detail;
-                else break;
-            }
-            return page;
+            var page = _application?.MainPage;
+            return page is NavigationPage nav ? nav.CurrentPage : page;
         }
 
         private void Open(ScreenAlert alert)
@@ -335,13 +291,8 @@ namespace AndroidStandIn
         internal string Header()
         {
             var main = _application?.MainPage;
-            var parts = new List<string>();
-            foreach (var modal in new[] { main }.Concat(main?.Navigation.ModalStack ?? new List<Page>()))
-            {
-                if (modal is NavigationPage nav) parts.AddRange(nav.Navigation.NavigationStack.Select(p => p.GetType().Name));
-                else if (modal != null) parts.Add(modal.GetType().Name);
-            }
-            return string.Join(" > ", parts);
+            var pages = main is NavigationPage nav ? nav.Navigation.NavigationStack : new[] { main }.Where(p => p != null).ToList();
+            return string.Join(" > ", pages.Select(p => p.GetType().Name));
         }
 
         private string RenderAlert()

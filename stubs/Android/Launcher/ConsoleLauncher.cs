@@ -139,7 +139,7 @@ namespace AndroidStandIn
             if (alert != null)
             {
                 bool isCommand = command == "tap" || command == "type" || command == "toggle" || command == "pick" || command == "back";
-                if (isCommand && alert.Kind != "prompt")
+                if (isCommand)
                     return "A dialog is open: answer it first (its button's number or text).";
                 return screen.Answer(line);
             }

@@ -1,5 +1,5 @@
-// Stand-in for Android: the dialogs Xamarin.Forms' Android platform shows for DisplayAlert,
-// DisplayActionSheet and DisplayPromptAsync, answered from the text screen.
+// Stand-in for Android: the dialog Xamarin.Forms' Android platform shows for DisplayAlert,
+// answered from the text screen.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,8 +13,6 @@ namespace AndroidStandIn
     {
         private Func<string, string> _resolve;
 
-        /// <summary>"alert", "action sheet" or "prompt".</summary>
-        public string Kind { get; private set; }
         public string Title { get; private set; }
         public string Message { get; private set; }
         public IReadOnlyList<string> Buttons { get; private set; }
@@ -24,7 +22,7 @@ namespace AndroidStandIn
             var buttons = new List<string>();
             if (args.Accept != null) buttons.Add(args.Accept);
             if (args.Cancel != null) buttons.Add(args.Cancel);
-            var alert = new ScreenAlert { Kind = "alert", Title = args.Title, Message = args.Message, Buttons = buttons };
+            var alert = new ScreenAlert { Title = args.Title, Message = args.Message, Buttons = buttons };
             alert._resolve = answer =>
             {
                 var chosen = alert.Choose(answer);
@@ -32,41 +30,6 @@ namespace AndroidStandIn
                 bool accepted = args.Accept != null && chosen.Value == 0;
                 args.SetResult(accepted);
                 return $"answered \"{buttons[chosen.Value]}\"";
-            };
-            return alert;
-        }
-
-        internal static ScreenAlert From(ActionSheetArguments args)
-        {
-            var buttons = (args.Buttons ?? Enumerable.Empty<string>()).Where(b => b != null).ToList();
-            if (args.Destruction != null) buttons.Add(args.Destruction);
-            if (args.Cancel != null) buttons.Add(args.Cancel);
-            var alert = new ScreenAlert { Kind = "action sheet", Title = args.Title, Message = null, Buttons = buttons };
-            alert._resolve = answer =>
-            {
-                var chosen = alert.Choose(answer);
-                if (chosen == null) return null;
-                args.SetResult(buttons[chosen.Value]);
-                return $"answered \"{buttons[chosen.Value]}\"";
-            };
-            return alert;
-        }
-
-        internal static ScreenAlert From(PromptArguments args)
-        {
-            var buttons = new List<string> { args.Accept ?? "OK", args.Cancel ?? "Cancel" };
-            var alert = new ScreenAlert { Kind = "prompt", Title = args.Title, Message = args.Message, Buttons = buttons };
-            alert._resolve = answer =>
-            {
-                if (string.Equals(answer?.Trim(), buttons[1], StringComparison.OrdinalIgnoreCase))
-                {
-                    args.SetResult(null);
-                    return "cancelled";
-                }
-                var text = answer ?? "";
-                if (args.MaxLength > 0 && text.Length > args.MaxLength) text = text.Substring(0, args.MaxLength);
-                args.SetResult(text);
-                return $"entered \"{text}\"";
             };
             return alert;
         }
@@ -86,13 +49,10 @@ namespace AndroidStandIn
         public string Render()
         {
             var sb = new StringBuilder();
-            sb.AppendLine($"+--- {Kind}: {Title}");
+            sb.AppendLine($"+--- alert: {Title}");
             if (!string.IsNullOrEmpty(Message))
                 foreach (var line in Message.Replace("\r\n", "\n").Split('\n')) sb.AppendLine("| " + line);
-            if (Kind == "prompt")
-                sb.AppendLine($"+--- type the text to enter, or \"{Buttons[1]}\"");
-            else
-                sb.AppendLine("+--- answer: " + string.Join("   ", Buttons.Select((b, i) => $"{i + 1} = \"{b}\"")));
+            sb.AppendLine("+--- answer: " + string.Join("   ", Buttons.Select((b, i) => $"{i + 1} = \"{b}\"")));
             return sb.ToString();
         }
 

@@ -62,17 +62,6 @@ namespace AndroidStandIn
             {
                 _sb.AppendLine($"title: \"{title}\"");
             }
-            foreach (var item in page.ToolbarItems)
-            {
-                var ti = item;
-                var it = Add(0, $"toolbar item \"{ti.Text}\"{(ti.IsEnabled ? "" : " (disabled)")}");
-                it.Tap = () =>
-                {
-                    if (!ti.IsEnabled) return $"toolbar item \"{ti.Text}\" is disabled: nothing happens.";
-                    ((IMenuItemController)ti).Activate();
-                    return $"tapped toolbar item \"{ti.Text}\"";
-                };
-            }
             if (page.IsBusy) _sb.AppendLine("(busy)");
             _sb.AppendLine("---");
             Walk(page, 0, null);
@@ -107,14 +96,8 @@ namespace AndroidStandIn
                 case Button button:
                     AddButton(depth, button, button.Text);
                     return;
-                case ImageButton imageButton:
-                    AddButton(depth, imageButton, "image " + DescribeImage(imageButton.Source));
-                    return;
                 case Entry entry:
                     AddTextField(depth, "entry", entry, entry.Placeholder, () => entry.Text, t => entry.Text = t, () => entry.SendCompleted());
-                    return;
-                case Editor editor:
-                    AddTextField(depth, "editor", editor, editor.Placeholder, () => editor.Text, t => editor.Text = t, () => editor.SendCompleted());
                     return;
                 case Switch sw:
                     Add(depth, $"switch {(sw.IsToggled ? "on" : "off")}{Disabled(sw)}").Toggle = () =>
@@ -122,14 +105,6 @@ namespace AndroidStandIn
                         if (!sw.IsEnabled) return "the switch is disabled: nothing happens.";
                         sw.IsToggled = !sw.IsToggled;
                         return $"switch now {(sw.IsToggled ? "on" : "off")}";
-                    };
-                    return;
-                case CheckBox cb:
-                    Add(depth, $"check box {(cb.IsChecked ? "checked" : "unchecked")}{Disabled(cb)}").Toggle = () =>
-                    {
-                        if (!cb.IsEnabled) return "the check box is disabled: nothing happens.";
-                        cb.IsChecked = !cb.IsChecked;
-                        return $"check box now {(cb.IsChecked ? "checked" : "unchecked")}";
                     };
                     return;
                 case Picker picker:
@@ -146,12 +121,6 @@ namespace AndroidStandIn
                     return;
                 case ProgressBar bar:
                     Add(depth, $"progress bar {bar.Progress.ToString("P0", CultureInfo.InvariantCulture)}");
-                    return;
-                case Slider slider:
-                    Add(depth, $"slider {Num(slider.Value)} ({Num(slider.Minimum)}..{Num(slider.Maximum)})");
-                    return;
-                case Stepper stepper:
-                    Add(depth, $"stepper {Num(stepper.Value)}");
                     return;
             }
 
@@ -308,11 +277,8 @@ namespace AndroidStandIn
             switch (element)
             {
                 case Button _:
-                case ImageButton _:
                 case Entry _:
-                case Editor _:
                 case Switch _:
-                case CheckBox _:
                 case Picker _:
                     Walk(element, depth, null);
                     return;
@@ -330,9 +296,6 @@ namespace AndroidStandIn
             switch (cell)
             {
                 case null: return "";
-                case TextCell tc: return string.IsNullOrEmpty(tc.Detail) ? tc.Text : $"{tc.Text} | {tc.Detail}";
-                case SwitchCell sc: return $"{sc.Text}: {(sc.On ? "on" : "off")}";
-                case EntryCell ec: return $"{ec.Label}: {ec.Text}";
                 case ViewCell vc:
                     var texts = new List<string>();
                     CollectTexts(vc.View, texts);
@@ -350,7 +313,6 @@ namespace AndroidStandIn
                 case Label l: if (!string.IsNullOrEmpty(LabelText(l))) texts.Add(LabelText(l)); return;
                 case Button b: texts.Add($"[{b.Text}]"); return;
                 case Switch s: texts.Add(s.IsToggled ? "(on)" : "(off)"); return;
-                case CheckBox c: texts.Add(c.IsChecked ? "(x)" : "( )"); return;
                 case Entry e: texts.Add($"<{e.Text}>"); return;
                 case Image i: texts.Add("image " + DescribeImage(i.Source)); return;
                 case ActivityIndicator a: if (a.IsRunning) texts.Add("(busy)"); return;
