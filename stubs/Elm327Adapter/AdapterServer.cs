@@ -15,9 +15,14 @@ namespace Elm327Adapter
         /// <param name="car">The car the adapter is plugged into.</param>
         /// <param name="port">Port on 127.0.0.1; 0 picks a free one (read it from Port after Start).</param>
         public AdapterServer(Car car, int port = 0)
+            : this(new Elm327(car), port)
+        {
+        }
+
+        public AdapterServer(Elm327 adapter, int port = 0)
             : base(port)
         {
-            Adapter = new Elm327(car);
+            Adapter = adapter;
         }
 
         public AdapterServer(string carFilePath, int port = 0)
@@ -28,35 +33,6 @@ namespace Elm327Adapter
         public Car Car => Adapter.Car;
 
         public Elm327 Adapter { get; }
-
-        /// <summary>
-        /// Changes a mode 01 PID's data bytes while running, e.g. SetPid(0x05, new byte[] { 0xA0 })
-        /// for a coolant temperature of 120 °C.
-        /// </summary>
-        public void SetPid(byte pid, byte[] data)
-        {
-            Car.SetPid(pid, data);
-        }
-
-        public void RemovePid(byte pid)
-        {
-            Car.RemovePid(pid);
-        }
-
-        public void SetVoltage(double volts)
-        {
-            Car.Voltage = volts;
-        }
-
-        public void SetStoredCodes(params string[] codes)
-        {
-            Car.SetStoredCodes(codes);
-        }
-
-        public void SetPendingCodes(params string[] codes)
-        {
-            Car.SetPendingCodes(codes);
-        }
 
         protected override string Title => "ELM327 stand-in for " + Car.Name;
 

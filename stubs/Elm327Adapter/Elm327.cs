@@ -103,7 +103,7 @@ namespace Elm327Adapter
             activeProtocol = 0;
         }
 
-        private List<string> Answer(string command)
+        protected virtual List<string> Answer(string command)
         {
             if (command == "ATZ")
             {

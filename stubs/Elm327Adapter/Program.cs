@@ -83,23 +83,23 @@ namespace Elm327Adapter
             {
                 case "set":
                     var bytes = Car.ParseHexBytes(words.Skip(1));
-                    server.SetPid(bytes[0], bytes.Skip(1).ToArray());
+                    server.Car.SetPid(bytes[0], bytes.Skip(1).ToArray());
                     Console.Error.WriteLine("PID {0:X2} = {1}", bytes[0], Elm327.FormatBytes(bytes.Skip(1)).TrimEnd());
                     break;
                 case "remove":
-                    server.RemovePid(Car.ParseHexBytes(words.Skip(1))[0]);
+                    server.Car.RemovePid(Car.ParseHexBytes(words.Skip(1))[0]);
                     Console.Error.WriteLine("removed");
                     break;
                 case "stored":
-                    server.SetStoredCodes(words.Skip(1).ToArray());
+                    server.Car.SetStoredCodes(words.Skip(1).ToArray());
                     Console.Error.WriteLine("stored: " + string.Join(" ", server.Car.StoredCodes));
                     break;
                 case "pending":
-                    server.SetPendingCodes(words.Skip(1).ToArray());
+                    server.Car.SetPendingCodes(words.Skip(1).ToArray());
                     Console.Error.WriteLine("pending: " + string.Join(" ", server.Car.PendingCodes));
                     break;
                 case "voltage":
-                    server.SetVoltage(double.Parse(words[1], CultureInfo.InvariantCulture));
+                    server.Car.Voltage = double.Parse(words[1], CultureInfo.InvariantCulture);
                     Console.Error.WriteLine("battery " + server.Car.Voltage.ToString("0.0", CultureInfo.InvariantCulture) + " V");
                     break;
                 case "show":

@@ -25,6 +25,8 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
             Assert.True(Screen.WaitFor(() => Screen.CurrentPage.GetType().Name == "SettingsPage", Wait), Screen.Render());
         }
 
+        public static string CarFile(string name) => Path.Combine(AppContext.BaseDirectory, "cars", name);
+
         public string DataDir { get; }
 
         public AppScreen Screen { get; private set; }
@@ -58,6 +60,15 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
             Screen.Type(Screen.Find("entry \"35000\""), port.ToString());
             Screen.Back();
             WaitForPage("MainPage");
+        }
+
+        /// <summary>From Settings: Wi-Fi to the adapter, Connected, then Connect to ECU until the protocol is found.</summary>
+        public void ConnectToEcu(int port)
+        {
+            UseWifi(port);
+            Assert.True(Screen.WaitFor("label \"" + AppResources.Connected + "\"", Wait), Screen.Render());
+            Tap(AppResources.connectToECUButton_Text);
+            Assert.True(Screen.WaitFor(() => !Screen.Render().Contains(AppResources.testsButton_Text + " \udb80\ude95\" (disabled)"), Wait), Screen.Render());
         }
 
         /// <summary>Stops the app as Android does (properties saved) and starts it again on the same data.</summary>

@@ -12,16 +12,11 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
 {
     public class LiveDataAndTroubleCodeTests
     {
-        private static string CarFile(string name) => Path.Combine(AppContext.BaseDirectory, "cars", name);
-
         /// <summary>Wi-Fi to the adapter, Connect to ECU, then the main page's button opens the page.</summary>
         private static void Open(AppSession app, AdapterServer adapter, string button, string page)
         {
             adapter.Start();
-            app.UseWifi(adapter.Port);
-            Assert.True(app.Screen.WaitFor("label \"" + AppResources.Connected + "\"", AppSession.Wait), app.Screen.Render());
-            app.Tap(AppResources.connectToECUButton_Text);
-            Assert.True(app.Screen.WaitFor(() => !app.Screen.Render().Contains(AppResources.readAndClearDTCButton_Text + " \udb84\uddbe\" (disabled)"), AppSession.Wait), app.Screen.Render());
+            app.ConnectToEcu(adapter.Port);
             app.Tap(button);
             app.WaitForPage(page);
         }
@@ -39,7 +34,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void LostAdapterStopsTheReadingsWithAMessage()
         {
-            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
             using (var app = new AppSession())
             {
                 Open(app, adapter, AppResources.readPIDVariableButton_Text, "LiveDataSelectionPage");
@@ -52,7 +47,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void LiveDataSelectionAndGauges()
         {
-            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
             using (var app = new AppSession())
             {
                 Open(app, adapter, AppResources.readPIDVariableButton_Text, "LiveDataSelectionPage");
@@ -80,7 +75,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                 WaitForItems(app, "label \"Short term fuel trim - Bank 2\"\nlabel \"" + AppResources.NODATA + "\"");
 
                 // Coolant rises to 120 °C: current and max follow, min stays (Min, Current, Max labels).
-                adapter.SetPid(0x05, new byte[] { 0xA0 });
+                adapter.Car.SetPid(0x05, new byte[] { 0xA0 });
                 WaitForItems(app, "label \"83.00\"\nlabel \"120.00\"\nlabel \"120.00\"");
                 Assert.Empty(app.Screen.Errors);
             }
@@ -89,7 +84,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void OscilloscopePlotsAndPauses()
         {
-            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
             using (var app = new AppSession())
             {
                 Open(app, adapter, AppResources.readPIDVariableButton_Text, "LiveDataSelectionPage");
@@ -114,7 +109,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void TroubleCodesReadAndClear()
         {
-            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
             using (var app = new AppSession())
             {
                 Open(app, adapter, AppResources.readAndClearDTCButton_Text, "ReadAndClearDTCsPage");
@@ -146,7 +141,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [InlineData("iso9141-car.txt")]
         public void TroubleCodesOfOtherCars(string car)
         {
-            using (var adapter = new AdapterServer(CarFile(car)) { Log = TextWriter.Null })
+            using (var adapter = new AdapterServer(AppSession.CarFile(car)) { Log = TextWriter.Null })
             using (var app = new AppSession())
             {
                 Open(app, adapter, AppResources.readAndClearDTCButton_Text, "ReadAndClearDTCsPage");

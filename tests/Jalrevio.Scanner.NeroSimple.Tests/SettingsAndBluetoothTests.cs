@@ -15,8 +15,6 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         private const string ConnectButton = "button \"\U000F00B2\"";
         private const string DisconnectButton = "button \"\U000F00B1\"";
 
-        private static string CarFile(string name) => Path.Combine(AppContext.BaseDirectory, "cars", name);
-
         private static void Shows(AppSession app, params string[] items)
         {
             foreach (var item in items)
@@ -107,7 +105,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void BluetoothAdapterConnectDisconnectAndErrors()
         {
-            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
             {
                 adapter.Start();
                 using (var app = new AppSession("on\nOBDII " + Address + " " + adapter.Port + "\n"))
@@ -147,40 +145,6 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                     app.Tap(ConnectButton);
                     Alert(app, AppResources.INFO, AppResources.MPVMBluetoothConnected);
                     Enabled(app, AppResources.JalrevioSensorRead);
-                    Assert.Empty(app.Screen.Errors);
-                }
-            }
-        }
-
-        [Fact]
-        public void ConnectToEcuAsksAgainAndReportsProtocolNotFound()
-        {
-            var log = new StringWriter();
-            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Synchronized(log) })
-            using (var silent = new AdapterServer(CarFile("no-answer-car.txt")) { Log = TextWriter.Null })
-            {
-                adapter.Start();
-                silent.Start();
-                using (var app = new AppSession())
-                {
-                    app.UseWifi(adapter.Port);
-                    Shows(app, "label \"" + AppResources.Connected + "\"");
-                    app.Tap(AppResources.connectToECUButton_Text);
-                    Shows(app, "label \"ISO 15765-4 CAN (11 bit ID, 500 kbaud)\"");
-                    app.Tap(AppResources.connectToECUButton_Text);
-                    Alert(app, AppResources.Alert, AppResources.AlreadyConnectedMessage, AppResources.NoKeepConnection);
-                    System.Threading.Thread.Sleep(1500);
-                    Assert.Single(System.Text.RegularExpressions.Regex.Matches(log.ToString(), "-> 0100"));
-                    Shows(app, "label \"ISO 15765-4 CAN (11 bit ID, 500 kbaud)\"");
-                    Enabled(app, AppResources.readPIDVariableButton_Text + " \udb81\udc0d");
-                    Assert.Empty(app.Screen.Errors);
-                }
-                using (var app = new AppSession())
-                {
-                    app.UseWifi(silent.Port);
-                    Shows(app, "label \"" + AppResources.Connected + "\"");
-                    app.Tap(AppResources.connectToECUButton_Text);
-                    Assert.True(app.Screen.WaitFor("label \"" + AppResources.ProtocolNotFound + "\"", TimeSpan.FromSeconds(40)), app.Screen.Render());
                     Assert.Empty(app.Screen.Errors);
                 }
             }

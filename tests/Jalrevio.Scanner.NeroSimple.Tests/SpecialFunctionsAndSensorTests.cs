@@ -1,11 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Elm327Adapter;
 using JalrevioSensor;
 using Jalrevio.Scanner.NeroSimple.CustomViews;
@@ -21,12 +17,10 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
     {
         private const string PlayPause = "\U000F040E";
 
-        private static string CarFile(string name) => Path.Combine(AppContext.BaseDirectory, "cars", name);
-
         [Fact]
         public void BatteryPlotsAtrvWithSettingsLimitsAndPauses()
         {
-            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
             using (var app = new AppSession())
             {
                 adapter.Start();
@@ -46,19 +40,14 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void BatteryReplyWithoutVoltageShowsReadError()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            _ = ServeWithoutVoltage(listener, new Elm327(Car.Load(CarFile("can-car.txt"))));
-            try
+            using (var adapter = new AdapterServer(new NoVoltageElm327(Car.Load(AppSession.CarFile("can-car.txt")))) { Log = TextWriter.Null })
+            using (var app = new AppSession())
             {
-                using (var app = new AppSession())
-                {
-                    OpenSpecialFunction(app, ((IPEndPoint)listener.LocalEndpoint).Port, AppResources.BatteryTest);
-                    app.Answer(AppResources.BatteryTest, "1");
-                    Assert.Equal(AppResources.BatteryVoltageReadError, app.Answer(AppResources.INFO, "1").Message);
-                }
+                adapter.Start();
+                OpenSpecialFunction(app, adapter.Port, AppResources.BatteryTest);
+                app.Answer(AppResources.BatteryTest, "1");
+                Assert.Equal(AppResources.BatteryVoltageReadError, app.Answer(AppResources.INFO, "1").Message);
             }
-            finally { listener.Stop(); }
         }
 
         [Fact]
@@ -66,7 +55,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         {
             var console = Console.Out;
             var speaker = new StringWriter();
-            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
             using (var app = new AppSession())
             {
                 Console.SetOut(TextWriter.Synchronized(speaker));
@@ -83,11 +72,11 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
 
                     Thread.Sleep(1500); // the welcome beep is over
                     speaker.GetStringBuilder().Clear();
-                    adapter.SetPid(0x05, new byte[] { 0xA0 }); // 120 °C
+                    adapter.Car.SetPid(0x05, new byte[] { 0xA0 }); // 120 °C
                     Assert.True(app.Screen.WaitFor(() => frame() == Color.Red, AppSession.Wait), app.Screen.Render());
                     Assert.True(app.Screen.WaitFor(() => speaker.ToString().Contains("[speaker] plays"), AppSession.Wait));
 
-                    adapter.SetPid(0x05, new byte[] { 0x8A }); // 98 °C, below 100 - 1
+                    adapter.Car.SetPid(0x05, new byte[] { 0x8A }); // 98 °C, below 100 - 1
                     Assert.True(app.Screen.WaitFor(() => frame() == Color.White, AppSession.Wait), app.Screen.Render());
                     Assert.Empty(app.Screen.Errors);
                 }
@@ -98,7 +87,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void OxygenSensorPlotsChosenSensorWithSettingsLimits()
         {
-            using (var adapter = new AdapterServer(CarFile("can-car.txt")) { Log = TextWriter.Null })
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
             using (var app = new AppSession())
             {
                 adapter.Start();
@@ -167,10 +156,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         /// <summary>From Settings: Wi-Fi to the adapter, connect to the ECU, open a special function.</summary>
         private static void OpenSpecialFunction(AppSession app, int port, string function)
         {
-            app.UseWifi(port);
-            Assert.True(app.Screen.WaitFor("label \"" + AppResources.Connected + "\"", AppSession.Wait), app.Screen.Render());
-            app.Tap(AppResources.connectToECUButton_Text);
-            Assert.True(app.Screen.WaitFor(() => !app.Screen.Render().Contains(AppResources.testsButton_Text + " \udb80\ude95\" (disabled)"), AppSession.Wait), app.Screen.Render());
+            app.ConnectToEcu(port);
             app.Tap(AppResources.testsButton_Text);
             app.Tap(function);
         }
@@ -188,36 +174,12 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         }
 
         /// <summary>An adapter that answers as the stand-in does, but ATRV with no voltage (just "OK").</summary>
-        private static async Task ServeWithoutVoltage(TcpListener listener, Elm327 elm)
+        private class NoVoltageElm327 : Elm327
         {
-            while (true)
-            {
-                TcpClient client;
-                try { client = await listener.AcceptTcpClientAsync(); } catch (Exception) { return; }
-                _ = Task.Run(async () =>
-                {
-                    using (client)
-                    {
-                        var stream = client.GetStream();
-                        var buffer = new byte[256];
-                        var command = new StringBuilder();
-                        int count;
-                        try
-                        {
-                            while ((count = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
-                                foreach (var c in Encoding.ASCII.GetString(buffer, 0, count))
-                                {
-                                    if (c != '\r') { if (c >= ' ') command.Append(c); continue; }
-                                    var reply = command.ToString().Trim().ToUpperInvariant() == "ATRV" ? "OK\r\n\r\n>" : elm.Execute(command.ToString());
-                                    command.Clear();
-                                    var bytes = Encoding.ASCII.GetBytes(reply);
-                                    await stream.WriteAsync(bytes, 0, bytes.Length);
-                                }
-                        }
-                        catch (IOException) { }
-                    }
-                });
-            }
+            public NoVoltageElm327(Car car) : base(car) { }
+
+            protected override System.Collections.Generic.List<string> Answer(string command) =>
+                command == "ATRV" ? new System.Collections.Generic.List<string> { "OK" } : base.Answer(command);
         }
     }
 }
