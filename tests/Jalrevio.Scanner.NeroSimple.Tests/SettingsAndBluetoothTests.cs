@@ -114,10 +114,24 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                     app.Tap(ConnectButton);
                     Alert(app, AppResources.INFO, AppResources.MPVMBluetoothConnected);
                     Shows(app, "green_light", "label \"" + AppResources.Connected + "\"");
-                    app.Tap(DisconnectButton);
-                    Alert(app, AppResources.INFO, AppResources.MPVMBluetoothDisconnected);
 
+                    // The adapter goes away and comes back on the same port: the watch goes on.
                     adapter.Stop();
+                    Shows(app, "label \"" + AppResources.Disconnected + "\"");
+                    using (var back = new AdapterServer(AppSession.CarFile("can-car.txt"), adapter.Port) { Log = TextWriter.Null })
+                    {
+                        back.Start();
+                        app.Tap(ConnectButton);
+                        Alert(app, AppResources.INFO, AppResources.MPVMBluetoothConnected);
+                        app.Tap(DisconnectButton);
+                        Alert(app, AppResources.INFO, AppResources.MPVMBluetoothDisconnected);
+                        app.Tap(ConnectButton);
+                        Alert(app, AppResources.INFO, AppResources.MPVMBluetoothConnected);
+                        Shows(app, "green_light", "label \"" + AppResources.Connected + "\"");
+                        app.Tap(DisconnectButton);
+                        Alert(app, AppResources.INFO, AppResources.MPVMBluetoothDisconnected);
+                    }
+
                     app.Tap(ConnectButton);
                     Alert(app, AppResources.Error, AppResources.MPVMBluetootErrorMessage_1 + Environment.NewLine + Environment.NewLine + AppResources.MPVMBluetootErrorMessage_2);
                     File.WriteAllText(Path.Combine(app.DataDir, "bluetooth.txt"), "off\nOBDII " + Address + " " + adapter.Port + "\n");

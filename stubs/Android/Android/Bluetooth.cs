@@ -125,7 +125,8 @@ namespace Android.Bluetooth
     /// <summary>
     /// The socket's streams as Xamarin.Android gives them (InputStreamInvoker/OutputStreamInvoker):
     /// reads block until data arrives, 0 at end of stream, and timeouts are not supported (setting
-    /// ReadTimeout throws InvalidOperationException).
+    /// ReadTimeout throws InvalidOperationException). A closed or broken link fails with a
+    /// System.IO.IOException whose inner exception is the Java.IO.IOException, as the invokers wrap it.
     /// </summary>
     internal sealed class JavaStream : Stream
     {
@@ -150,7 +151,7 @@ namespace Android.Bluetooth
             try { return _inner.Read(buffer, offset, count); }
             catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
             {
-                throw new Java.IO.IOException("socket closed", ex);
+                throw new IOException("socket closed", new Java.IO.IOException("socket closed", ex));
             }
         }
 
@@ -160,7 +161,7 @@ namespace Android.Bluetooth
             try { _inner.Write(buffer, offset, count); }
             catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
             {
-                throw new Java.IO.IOException("Broken pipe", ex);
+                throw new IOException("Broken pipe", new Java.IO.IOException("Broken pipe", ex));
             }
         }
 
