@@ -1,6 +1,7 @@
 // Stand-in for a device: the Jalrevio add-on sensor. A TCP server on 127.0.0.1 that, to each
-// client, streams rounds of four 4-byte frames (3, type, two data bytes): pressure (type 80), flow
-// (86), alcohol (70) and high pressure (65), every Interval milliseconds until the client closes.
+// client, streams rounds of 4-byte frames (3, type, two data bytes) every Interval milliseconds
+// until the client closes. It is one sensor: the one that sends pressure (type 80), flow (86) and
+// alcohol (70) frames, or the high-pressure sensor that sends only high pressure (65) frames.
 // Pressure, flow and alcohol are sent as integer and fraction digits (2.5 -> 2, 5; 12.34 -> 12,
 // 34), which is how the app reads them back; high pressure as a big-endian 16-bit integer
 // (350 -> 01 5E). Nothing the client sends is read.
@@ -34,19 +35,34 @@ namespace JalrevioSensor
         private double highPressure;
         private int garbagePending;
 
+        /// <summary>
+        /// The sensor that sends pressure, flow and alcohol.
+        /// </summary>
         /// <param name="pressure">bar, 0 to 255.99</param>
         /// <param name="flow">L/min, 0 to 255.99</param>
         /// <param name="alcohol">% alcohol, 0 to 255.99</param>
-        /// <param name="highPressure">bar, whole number 0 to 65535</param>
         /// <param name="port">Port on 127.0.0.1; 0 picks a free one (read it from Port after Start).</param>
-        public SensorServer(double pressure, double flow, double alcohol, double highPressure, int port = 0)
+        public SensorServer(double pressure, double flow, double alcohol, int port = 0)
             : base(port)
         {
             this.pressure = pressure;
             this.flow = flow;
             this.alcohol = alcohol;
-            this.highPressure = highPressure;
         }
+
+        /// <summary>
+        /// The high-pressure sensor, which sends high pressure alone.
+        /// </summary>
+        /// <param name="highPressure">bar, whole number 0 to 65535</param>
+        /// <param name="port">Port on 127.0.0.1; 0 picks a free one (read it from Port after Start).</param>
+        public SensorServer(double highPressure, int port = 0)
+            : base(port)
+        {
+            this.highPressure = highPressure;
+            IsHighPressureSensor = true;
+        }
+
+        public bool IsHighPressureSensor { get; }
 
         /// <summary>
         /// Time between rounds of four frames, in milliseconds.
@@ -78,11 +94,16 @@ namespace JalrevioSensor
         }
 
         /// <summary>
-        /// Sets a value by name: pressure, flow, alcohol or highpressure (any case).
+        /// Sets a value this sensor sends by name: pressure, flow or alcohol, or highpressure on the
+        /// high-pressure sensor (any case).
         /// </summary>
         public void SetValue(string name, double value)
         {
-            switch (name.ToLowerInvariant())
+            var key = name.ToLowerInvariant();
+            if (IsHighPressureSensor ? key == "pressure" || key == "flow" || key == "alcohol" : key == "highpressure")
+                throw new ArgumentException("this sensor does not send " + key);
+
+            switch (key)
             {
                 case "pressure":
                     Pressure = value;
@@ -111,15 +132,18 @@ namespace JalrevioSensor
         }
 
         /// <summary>
-        /// One round: the four frames, 16 bytes.
+        /// One round: the pressure, flow and alcohol frames (12 bytes), or the high pressure frame
+        /// alone (4 bytes).
         /// </summary>
         public byte[] BuildRound()
         {
+            if (IsHighPressureSensor)
+                return EncodeWord(HighPressureType, HighPressure);
+
             var round = new List<byte>();
             round.AddRange(EncodeDigits(PressureType, Pressure));
             round.AddRange(EncodeDigits(FlowType, Flow));
             round.AddRange(EncodeDigits(AlcoholType, Alcohol));
-            round.AddRange(EncodeWord(HighPressureType, HighPressure));
             return round.ToArray();
         }
 
@@ -156,9 +180,13 @@ namespace JalrevioSensor
 
         public string Describe()
         {
+            if (IsHighPressureSensor)
+                return string.Format(CultureInfo.InvariantCulture,
+                    "high-pressure sensor: high pressure {0} bar, every {1} ms", HighPressure, Interval);
+
             return string.Format(CultureInfo.InvariantCulture,
-                "pressure {0} bar, flow {1} L/min, alcohol {2} %, high pressure {3} bar, every {4} ms",
-                Pressure, Flow, Alcohol, HighPressure, Interval);
+                "pressure {0} bar, flow {1} L/min, alcohol {2} %, every {3} ms",
+                Pressure, Flow, Alcohol, Interval);
         }
 
         protected override string Title => "Jalrevio sensor stand-in";

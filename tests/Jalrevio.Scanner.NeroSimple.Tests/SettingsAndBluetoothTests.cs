@@ -145,7 +145,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void SensorModeConnectEnablesSensorReadings()
         {
-            using (var sensor = new SensorServer(2.5, 12.3, 27, 350) { Log = TextWriter.Null })
+            using (var sensor = new SensorServer(2.5, 12.3, 27) { Log = TextWriter.Null })
             {
                 sensor.Start();
                 using (var app = new AppSession("on\nJalrevio Sensor 00:1D:A5:00:00:01 " + sensor.Port + "\n"))

@@ -111,46 +111,61 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void JalrevioSensorGaugesPlotsPauseAndResync()
         {
-            using (var sensor = new SensorServer(2.5, 12.3, 27, 350) { Log = TextWriter.Null })
+            using (var sensor = new SensorServer(2.5, 12.3, 27) { Log = TextWriter.Null })
+            using (var app = OpenSensorReadings(sensor))
             {
-                sensor.Start();
-                using (var app = new AppSession("on\nJALREVIO 00:11:22:33:44:55 " + sensor.Port + "\n"))
-                {
-                    app.Tap(AppResources.BluetoothSelectedButon_Text);
-                    app.Screen.Pick(app.Screen.Find("picker"), 0);
-                    Assert.True(SpinWait.SpinUntil(() => app.Screen.Items().First(i => i.Contains(". switch")).EndsWith("switch on"), AppSession.Wait), app.Screen.Render());
-                    app.Screen.Back();
-                    app.WaitForPage("MainPage");
-                    app.Tap("\U000F00B2");
-                    Assert.Equal(AppResources.MPVMBluetoothConnected, app.Answer(AppResources.INFO, "1").Message);
-                    app.Tap(AppResources.JalrevioSensorRead);
-                    app.WaitForPage("JalrevioSensorReadingPage");
+                foreach (var value in new[] { "2.50 bar", "12.30 L/min", "27.00 % alcohol" })
+                    Assert.True(app.Screen.WaitFor("label \"" + value + "\"", AppSession.Wait), app.Screen.Render());
+                Thread.Sleep(500);
+                Assert.DoesNotContain("High Pressure Sensor", app.Screen.Render());
 
-                    foreach (var value in new[] { "2.50 bar", "12.30 L/min", "27.00 % alcohol", "350.00 bar" })
-                        Assert.True(app.Screen.WaitFor("label \"" + value + "\"", AppSession.Wait), app.Screen.Render());
+                app.Tap("\U000F012A"); // title bar: plots
+                foreach (var point in new[] { ", 2.5)", ", 12.3)", ", 27)" })
+                    Assert.True(app.Screen.WaitFor(point, AppSession.Wait), app.Screen.Render());
 
-                    app.Tap("\U000F012A"); // title bar: plots
-                    foreach (var point in new[] { ", 2.5)", ", 12.3)", ", 27)", ", 350)" })
-                        Assert.True(app.Screen.WaitFor(point, AppSession.Wait), app.Screen.Render());
+                Func<double> pressure = () => app.Screen.OnMainThread(() =>
+                    ((LineSeries)app.Screen.CurrentPage.FindByName<PlotView>("PressureOxyLinePlotView").Model.Series[0]).Points.Last().Y);
+                app.Tap(PlayPause);
+                sensor.SetValue("pressure", 3.1);
+                Thread.Sleep(1000);
+                Assert.Equal(2.5, pressure());
+                app.Tap(PlayPause);
+                Assert.True(app.Screen.WaitFor(() => pressure() == 3.1, AppSession.Wait), app.Screen.Render());
 
-                    Func<double> pressure = () => app.Screen.OnMainThread(() =>
-                        ((LineSeries)app.Screen.CurrentPage.FindByName<PlotView>("PressureOxyLinePlotView").Model.Series[0]).Points.Last().Y);
-                    app.Tap(PlayPause);
-                    sensor.SetValue("pressure", 3.1);
-                    Thread.Sleep(1000);
-                    Assert.Equal(2.5, pressure());
-                    app.Tap(PlayPause);
-                    Assert.True(app.Screen.WaitFor(() => pressure() == 3.1, AppSession.Wait), app.Screen.Render());
-
-                    // A stray byte: the reader resyncs and later values still arrive.
-                    sensor.SendGarbageOnce();
-                    Func<string> history = () => app.Screen.OnMainThread(() => app.Screen.CurrentPage.FindByName<Label>("messageHistoryLabel").Text);
-                    Assert.True(app.Screen.WaitFor(() => history().Contains("attempting to sync"), AppSession.Wait), history());
-                    sensor.SetValue("flow", 7.5);
-                    Assert.True(app.Screen.WaitFor(", 7.5)", AppSession.Wait), app.Screen.Render());
-                    Assert.Empty(app.Screen.Errors);
-                }
+                // A stray byte: the reader resyncs and later values still arrive.
+                sensor.SendGarbageOnce();
+                Func<string> history = () => app.Screen.OnMainThread(() => app.Screen.CurrentPage.FindByName<Label>("messageHistoryLabel").Text);
+                Assert.True(app.Screen.WaitFor(() => history().Contains("attempting to sync"), AppSession.Wait), history());
+                sensor.SetValue("flow", 7.5);
+                Assert.True(app.Screen.WaitFor(", 7.5)", AppSession.Wait), app.Screen.Render());
+                Assert.Empty(app.Screen.Errors);
             }
+
+            // The high-pressure sensor: its gauge alone.
+            using (var sensor = new SensorServer(highPressure: 350) { Log = TextWriter.Null })
+            using (var app = OpenSensorReadings(sensor))
+            {
+                Assert.True(app.Screen.WaitFor("label \"350.00 bar\"", AppSession.Wait), app.Screen.Render());
+                Thread.Sleep(500);
+                Assert.DoesNotContain("label \"Pressure\"", app.Screen.Render());
+            }
+        }
+
+        /// <summary>From Settings: the sensor as the paired Jalrevio device, connect, open its readings page.</summary>
+        private static AppSession OpenSensorReadings(SensorServer sensor)
+        {
+            sensor.Start();
+            var app = new AppSession("on\nJALREVIO 00:11:22:33:44:55 " + sensor.Port + "\n");
+            app.Tap(AppResources.BluetoothSelectedButon_Text);
+            app.Screen.Pick(app.Screen.Find("picker"), 0);
+            Assert.True(SpinWait.SpinUntil(() => app.Screen.Items().First(i => i.Contains(". switch")).EndsWith("switch on"), AppSession.Wait), app.Screen.Render());
+            app.Screen.Back();
+            app.WaitForPage("MainPage");
+            app.Tap("\U000F00B2");
+            Assert.Equal(AppResources.MPVMBluetoothConnected, app.Answer(AppResources.INFO, "1").Message);
+            app.Tap(AppResources.JalrevioSensorRead);
+            app.WaitForPage("JalrevioSensorReadingPage");
+            return app;
         }
 
         /// <summary>From Settings: Wi-Fi to the adapter, connect to the ECU, open a special function.</summary>
