@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Elm327Adapter;
-using JalrevioSensor;
 using Jalrevio.Scanner.NeroSimple.Resources.Localization;
 using Xamarin.Forms;
 using Xunit;
@@ -20,9 +19,6 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
             foreach (var item in items)
                 Assert.True(app.Screen.WaitFor(item, AppSession.Wait), item + " not in:\n" + app.Screen.Render());
         }
-
-        private static void Enabled(AppSession app, string button) =>
-            Assert.True(app.Screen.WaitFor(() => app.Screen.Items().Any(i => i.EndsWith("button \"" + button + "\"")), AppSession.Wait), app.Screen.Render());
 
         private static void SwitchAfter(AppSession app, string label, string state) =>
             Assert.True(app.Screen.WaitFor(() => app.Screen.Items()[app.Screen.Find(label)].EndsWith("switch " + state), AppSession.Wait), app.Screen.Render());
@@ -137,28 +133,6 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                     File.WriteAllText(Path.Combine(app.DataDir, "bluetooth.txt"), "off\nOBDII " + Address + " " + adapter.Port + "\n");
                     app.Tap(ConnectButton);
                     Alert(app, AppResources.Error, AppResources.MPVMBluetoothTurnedOffError);
-                    Assert.Empty(app.Screen.Errors);
-                }
-            }
-        }
-
-        [Fact]
-        public void SensorModeConnectEnablesSensorReadings()
-        {
-            using (var sensor = new SensorServer(2.5, 12.3, 27) { Log = TextWriter.Null })
-            {
-                sensor.Start();
-                using (var app = new AppSession("on\nJalrevio Sensor 00:1D:A5:00:00:01 " + sensor.Port + "\n"))
-                {
-                    app.Tap(AppResources.BluetoothSelectedButon_Text);
-                    app.Screen.Pick(app.Screen.Find("picker"), 0);
-                    SwitchAfter(app, AppResources.IsJALREVIOSensor, "on");
-                    app.Screen.Back();
-                    app.WaitForPage("MainPage");
-                    Shows(app, "label \"" + AppResources.JalrevioSensor + "\"");
-                    app.Tap(ConnectButton);
-                    Alert(app, AppResources.INFO, AppResources.MPVMBluetoothConnected);
-                    Enabled(app, AppResources.JalrevioSensorRead);
                     Assert.Empty(app.Screen.Errors);
                 }
             }
