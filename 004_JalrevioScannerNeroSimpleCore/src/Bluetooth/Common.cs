@@ -9,8 +9,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Bluetooth
         public string Address { get; set; }
 
         /// <summary>
-        /// Matches on both Name and Address. GetHashCode is not derived from them, so equal devices
-        /// may hash differently in sets and dictionaries.
+        /// Matches on both Name and Address; GetHashCode is derived from the same two.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -27,7 +26,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Bluetooth
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (Name, Address).GetHashCode();
         }
     }
 

@@ -95,6 +95,10 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
         /// </summary>
         public static async Task<ELM327Controller> RenewInstanceAsync(ELM327AdapterConfiguration adapterConfiguration)
         {
+            // The previous controller is marked not ready and its Wi-Fi socket closed, as when the
+            // configuration changes.
+            _instance?.IsNotSetup();
+            _instance?.closeWifiConnection();
             _instance = null;
             return await GetInstanceAsync(adapterConfiguration);
         }
@@ -114,9 +118,10 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
                     {
                         if (_instance != null && !adapterConfiguration.Equals(ELM327AdapaterConfiguration))
                         {
-                            // The old instance is marked not ready so holders of a stale reference
-                            // stop using it.
+                            // The old instance is marked not ready and its Wi-Fi socket closed so
+                            // holders of a stale reference stop using it.
                             _instance.IsNotSetup();
+                            _instance.closeWifiConnection();
                         }
 
                         _instance = new ELM327Controller(adapterConfiguration);
@@ -162,6 +167,17 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
         private void IsNotSetup()
         {
             ready = false;
+        }
+
+        /// <summary>
+        /// Closes the Wi-Fi socket; the next message opens a new connection.
+        /// </summary>
+        private void closeWifiConnection()
+        {
+            NetworkStream?.Dispose();
+            TcpClient?.Close();
+            NetworkStream = null;
+            TcpClient = null;
         }
 
         /// <summary>
@@ -293,11 +309,17 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
                     int bytes;
                     int attemptToReceive = 0;
                     // Reads 256-byte chunks until the '>' prompt arrives or 10 reads have been
-                    // made. Each Read blocks until data or the socket closes.
+                    // made. Each Read blocks until data or the socket closes; a closed socket
+                    // ends the reads and is dropped, so the next message connects again.
                     do
                     {
                         attemptToReceive++;
                         bytes = NetworkStream.Read(sendbytes, 0, sendbytes.Length);
+                        if (bytes == 0)
+                        {
+                            closeWifiConnection();
+                            break;
+                        }
 
                         data += Encoding.ASCII.GetString(sendbytes, 0, bytes);
                     }
@@ -305,7 +327,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
 
                     // When the prompt never arrives, a synthetic NO DATA reply is returned so
                     // callers parse a normal response.
-                    if (attemptToReceive >= 10)
+                    if (!data.Contains(">"))
                         data = "NO DATA\r\n\r\n>\r\n";
                 }
             }

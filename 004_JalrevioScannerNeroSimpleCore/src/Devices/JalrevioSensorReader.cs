@@ -66,7 +66,10 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
 
         public CancellationToken cancellationToken;
 
-        public Task ReadTask { get; private set; }
+        /// <summary>
+        /// The cold task that starts the read loop; its result is the running loop.
+        /// </summary>
+        public Task<Task> ReadTask { get; private set; }
 
         /// <summary>
         /// Pseudo-variables for the add-on sensors. The negative ids keep them apart from database
@@ -120,15 +123,15 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
         }
 
         /// <summary>
-        /// Replaces the stream, so earlier subscribers see no more values. The task is created cold
-        /// and started by StartReading. If it is not connected, the loop spins without delay until
-        /// cancelled.
+        /// Replaces the stream, so earlier subscribers see no more values; the loop publishes only
+        /// on the stream made here. The task is created cold and started by StartReading. If it is
+        /// not connected, the loop spins without delay until cancelled.
         /// </summary>
-        private Task newReadTask(uint rxBlockLength, CancellationToken ct)
+        private Task<Task> newReadTask(uint rxBlockLength, CancellationToken ct)
         {
             cancellationToken = ct;
-            SensorStream = new Subject<(string sensorType, decimal value)>();
-            return new Task(async () =>
+            var sensorStream = SensorStream = new Subject<(string sensorType, decimal value)>();
+            return new Task<Task>(async () =>
             {
                 try
                 {
@@ -147,7 +150,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
 
                             if (key != string.Empty)
                             {
-                                SensorStream.OnNext((key, value));
+                                sensorStream.OnNext((key, value));
                             }
                             else
                             {
@@ -164,11 +167,11 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
                         }
                     }
 
-                    SensorStream.OnCompleted();
+                    sensorStream.OnCompleted();
                 }
                 catch (Exception ex)
                 {
-                    SensorStream.OnError(ex);
+                    sensorStream.OnError(ex);
                 }
             }, ct);
         }
@@ -195,8 +198,8 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
 
         /// <summary>
         /// Restarts a created task or builds a new one. When the previous token was cancelled, the
-        /// old loop is awaited first so two readers never share the link. The returned task is the
-        /// running loop.
+        /// old loop is awaited before the new one starts so two readers never share the link; the
+        /// new stream is in place before that wait. The returned task starts the loop.
         /// </summary>
         public async Task<Task> StartReading(uint rxBlockLength, CancellationToken ct)
         {
@@ -209,10 +212,11 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
                 }
                 else
                 {
-                    if (cancellationToken.IsCancellationRequested)
-                        await ReadTask;
+                    var previousLoop = cancellationToken.IsCancellationRequested ? ReadTask.Unwrap() : null;
 
                     ReadTask = newReadTask(rxBlockLength, ct);
+                    if (previousLoop != null)
+                        await previousLoop;
                     ReadTask.Start();
                 }
                 return ReadTask;

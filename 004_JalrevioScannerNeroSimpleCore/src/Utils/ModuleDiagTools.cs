@@ -47,7 +47,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Utils
 
                 // bytesToParse == -1 means parse all response bytes
                 if (bytesToParse != -1)
-                    respInBytesPlainStr = response.Split(new char[] { ' ' }, bytesToParse);
+                    respInBytesPlainStr = response.Split(new char[] { ' ' }).Take(bytesToParse).ToArray();
                 else
                     respInBytesPlainStr = response.Split(new char[] { ' ' });
 

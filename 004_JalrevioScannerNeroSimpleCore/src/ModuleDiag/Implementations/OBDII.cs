@@ -167,9 +167,8 @@ namespace Jalrevio.Scanner.NeroSimple.Core.ModuleDiag.Implementations
                 response = await elm327Controller.sendMessageAsync("0100");
 
                 counter++;
-                // This check runs before the loop condition, so a fifth reply is discarded even if
-                // it succeeded; at most four replies can pass.
-                if (counter >= 5)
+                // Only a fifth reply that still says UNABLE gives up; a fifth success goes on.
+                if (counter >= 5 && response.Contains("UNABLE"))
                 {
                     return false;
                 }
@@ -844,7 +843,7 @@ namespace Jalrevio.Scanner.NeroSimple.Core.ModuleDiag.Implementations
             {
                 for (var j = 0; j < 4; j++)
                 {
-                    strResult += string.Format("Banco {0} - Sensor {1} : {2}\r\n", i + 1, count + 1, presentNotPresentList[count]);
+                    strResult += string.Format("Banco {0} - Sensor {1} : {2}\r\n", i + 1, j + 1, presentNotPresentList[count]);
                     count++;
                 }
             }
