@@ -98,8 +98,10 @@ namespace Jalrevio.Scanner.NeroSimple.Droid
                             mAddress = Address;
                             BluetoothDevice dispostivo = this.mBluetoothAdapter.GetRemoteDevice(Address);
                             Android.Util.Log.Debug("CDC", "device obtained");
-                            // The UUID above is the serial port service class, which serial
-                            // adapters advertise for RFCOMM links.
+                            // A socket left from an earlier attempt is closed before it is
+                            // replaced. The UUID above is the serial port service class, which
+                            // serial adapters advertise for RFCOMM links.
+                            mBluetoothSocket?.Close();
                             mBluetoothSocket = dispostivo.CreateInsecureRfcommSocketToServiceRecord(this.myUUID);
                             Android.Util.Log.Debug("CDC", "BT Socket created");
 
@@ -188,10 +190,10 @@ namespace Jalrevio.Scanner.NeroSimple.Droid
                         responseData += Encoding.ASCII.GetString(buffer, 0, bytes);
                     } while (!responseData.Contains(">") && numReads < 30);
 
-                    // When the cap is reached the whole reply is replaced by this fixed text,
-                    // which itself ends in the prompt, so callers parse it like a normal adapter
-                    // answer.
-                    if (numReads >= 30)//Si en 30 intentos
+                    // When the cap is reached without the prompt the whole reply is replaced by
+                    // this fixed text, which itself ends in the prompt, so callers parse it like a
+                    // normal adapter answer.
+                    if (!responseData.Contains(">"))//Si en 30 intentos
                     {
                         responseData = "NO DATA\r\n\r\n>\r\n";
                     }
