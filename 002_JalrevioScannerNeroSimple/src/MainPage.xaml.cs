@@ -121,6 +121,8 @@ namespace Jalrevio.Scanner.NeroSimple
                 }
                 catch (Exception)
                 {
+                    mainPageViewModel.connectedText = AppResources.ProtocolNotFound;
+                    await DisplayAlert(AppResources.Error, AppResources.ProtocolNotFound, AppResources.OK);
                 }
                 finally
                 {
@@ -275,7 +277,9 @@ namespace Jalrevio.Scanner.NeroSimple
         {
             // Cancellation is checked only between full cycles, so a fade already started still
             // finishes. Each cycle is 500 ms to invisible plus 500 ms back, one blink per second.
-            while (!_ctBluetoothFlash.IsCancellationRequested)
+            // The loop keeps the token it started with; a later appearance starts its own loop.
+            var ct = _ctBluetoothFlash;
+            while (!ct.IsCancellationRequested)
             {
                 await bluetoothConnectButton.FadeTo(0.0, 500, null);
 

@@ -137,12 +137,14 @@ namespace Jalrevio.Scanner.NeroSimple.CustomViews
                     // Routing through Value lets its changed handler update the current, min and
                     // max strings; setting the same value twice raises no change.
                     viewObj.Value = (float)(newVariableReading.value);
+                    // A value shows the gauge again after a null reading hid it.
+                    viewObj.noDataLabelView.IsVisible = false;
+                    viewObj.gaugeControlView.IsVisible = true;
                 }
             }
             else
             {
-                // Only this branch toggles visibility; nothing shown here makes the gauge visible
-                // again once a null reading has hidden it.
+                // A null reading hides the gauge and shows the no-data label.
                 viewObj.noDataLabelView.IsVisible = true;
                 viewObj.gaugeControlView.IsVisible = false;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using Jalrevio.Scanner.NeroSimple.Resources.Localization;
 using Jalrevio.Scanner.NeroSimple.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -23,7 +24,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
             InitializeComponent();
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             try
             {
@@ -36,9 +37,12 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
                 _tokenSource = new CancellationTokenSource();
                 _ct = _tokenSource.Token;
                 ptsrvm.StartReading(_ct);
+                // A reader that cannot start fails this task; its message is shown.
+                await ptsrvm.ReadingTask;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert(AppResources.Error, ex.Message, AppResources.OK);
             }
         }
 

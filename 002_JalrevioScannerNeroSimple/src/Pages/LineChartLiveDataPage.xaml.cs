@@ -36,6 +36,8 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
 
         private async Task TriggerVariableRead()
         {
+            // This appearance's token: a later appearance replaces the field, not this loop's token.
+            var ct = _ct;
             // Polling runs in the background and is not awaited, so OnAppearing returns at once.
             Task.Run(async () =>
             {
@@ -43,12 +45,12 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
                 {
                     int triesCount = 0;
                     // The loop ends only on cancellation or when the failure limit is passed.
-                    while (true && !_ct.IsCancellationRequested)
+                    while (true && !ct.IsCancellationRequested)
                     {
-                        _ct.ThrowIfCancellationRequested();
+                        ct.ThrowIfCancellationRequested();
                         try
                         {
-                            await viewModel.readVariable(_ct);
+                            await viewModel.readVariable(ct);
                         }
                         catch (OperationCanceledException e)
                         {
@@ -84,7 +86,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
                         });
                     }
                 }
-            }, _ct);
+            }, ct);
         }
 
         protected async override void OnAppearing()
@@ -126,16 +128,20 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
 
         ~LineChartLiveDataPage()
         {
-            playPauseButton.Clicked -= playPauseButton_Clicked;
-            this.viewModel = null;
-            oxyLinePlotView.ClearValue(OxyPlot.Xamarin.Forms.PlotView.ModelProperty);
-            oxyLinePlotView.RemoveBinding(OxyPlot.Xamarin.Forms.PlotView.ModelProperty);
-            oxyLinePlotView.BindingContext = null;
-            this.BindingContext = null;
-            this.Content = null;
-            System.GC.Collect();
-            System.GC.WaitForPendingFinalizers();
-            System.GC.Collect();
+            // The views are released on the main thread, not on the finalizer thread.
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                playPauseButton.Clicked -= playPauseButton_Clicked;
+                this.viewModel = null;
+                oxyLinePlotView.ClearValue(OxyPlot.Xamarin.Forms.PlotView.ModelProperty);
+                oxyLinePlotView.RemoveBinding(OxyPlot.Xamarin.Forms.PlotView.ModelProperty);
+                oxyLinePlotView.BindingContext = null;
+                this.BindingContext = null;
+                this.Content = null;
+                System.GC.Collect();
+                System.GC.WaitForPendingFinalizers();
+                System.GC.Collect();
+            });
         }
     }
 }

@@ -32,6 +32,8 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
 
         private void triggerReadVariables()
         {
+            // This appearance's token: a later appearance replaces the field, not this loop's token.
+            var ct = _ct;
             _ = Task.Run(async () =>
             {
                 try
@@ -39,9 +41,9 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
                     var triesCount = 0;
                     // Polls until the page disappears; cancellation ends the task without showing
                     // an alert.
-                    while (!_ct.IsCancellationRequested)
+                    while (!ct.IsCancellationRequested)
                     {
-                        _ct.ThrowIfCancellationRequested();
+                        ct.ThrowIfCancellationRequested();
                         try
                         {
                             await viewModel.readVariables();
@@ -74,7 +76,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
                         await DisplayAlert(AppResources.INFO, message, AppResources.OK);
                     });
                 }
-            }, _ct);
+            }, ct);
         }
 
         private void chartsInitialization(List<Variable> variablesToPlot)
@@ -158,20 +160,28 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
 
         ~LiveDataPage()
         {
-            // Every grid child is assumed to be a dashboard view, since only those are added.
-            var grid = ((Grid)Content).Children;
-            for (int i = 0; i < grid.Count; i++)
+            // The views are released on the main thread, not on the finalizer thread.
+            Device.BeginInvokeOnMainThread(() =>
             {
-                var dashboardView = (CustomLiveDataDashboardView)grid.ElementAt(i);
-                dashboardView.RemoveBinding(CustomLiveDataDashboardView.VariableReadingProperty);
-            }
+                // Every grid child is a dashboard view, since only those are added; the content is
+                // no grid when building the charts failed.
+                if (Content is Grid gridView)
+                {
+                    var grid = gridView.Children;
+                    for (int i = 0; i < grid.Count; i++)
+                    {
+                        var dashboardView = (CustomLiveDataDashboardView)grid.ElementAt(i);
+                        dashboardView.RemoveBinding(CustomLiveDataDashboardView.VariableReadingProperty);
+                    }
+                }
 
-            viewModel = null;
-            BindingContext = null;
-            Content = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            GC.Collect();
+                viewModel = null;
+                BindingContext = null;
+                Content = null;
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+            });
         }
     }
 }

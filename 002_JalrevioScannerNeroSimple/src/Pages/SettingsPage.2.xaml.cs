@@ -149,7 +149,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
             mainLayout.Children.Add(networkGrid);
 
             // Wi-Fi options
-            WifiOptionsGrid = CreateSectionGrid(2, 1d);
+            WifiOptionsGrid = CreateSectionGrid(3, 1d);
             WifiOptionsGrid.SetBinding(VisualElement.IsVisibleProperty, "IsWifiSelected");
             AddHeader(WifiOptionsGrid, AppResources.WifiSettings);
             AddFieldLabel(WifiOptionsGrid, 1, AppResources.IPAddress);

@@ -262,34 +262,38 @@ namespace Jalrevio.Scanner.NeroSimple.Pages
 
         ~SettingsPage()
         {
-            // DISPOSE
-            _tapGestureRecognizer.Tapped -= TapGestureRecognizer_Tapped;
-            AppVersionLabel.GestureRecognizers.Clear();
+            // The views are released on the main thread, not on the finalizer thread.
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                // DISPOSE
+                _tapGestureRecognizer.Tapped -= TapGestureRecognizer_Tapped;
+                AppVersionLabel.GestureRecognizers.Clear();
 
-            spvm = null;
+                spvm = null;
 
-            ServerAddressEntry.RemoveBinding(Entry.TextProperty);
-            TCPPortEntry.RemoveBinding(Entry.TextProperty);
-            CoolingTempEntry.RemoveBinding(Entry.TextProperty);
-            MaxBatteryVoltsEntry.RemoveBinding(Entry.TextProperty);
-            MinBatteryVoltsEntry.RemoveBinding(Entry.TextProperty);
-            MaxOxygenSensorVoltsEntry.RemoveBinding(Entry.TextProperty);
-            MinOxygenSensorVoltsEntry.RemoveBinding(Entry.TextProperty);
+                ServerAddressEntry.RemoveBinding(Entry.TextProperty);
+                TCPPortEntry.RemoveBinding(Entry.TextProperty);
+                CoolingTempEntry.RemoveBinding(Entry.TextProperty);
+                MaxBatteryVoltsEntry.RemoveBinding(Entry.TextProperty);
+                MinBatteryVoltsEntry.RemoveBinding(Entry.TextProperty);
+                MaxOxygenSensorVoltsEntry.RemoveBinding(Entry.TextProperty);
+                MinOxygenSensorVoltsEntry.RemoveBinding(Entry.TextProperty);
 
-            ServerAddressEntry.BindingContext = null;
-            TCPPortEntry.BindingContext = null;
-            CoolingTempEntry.BindingContext = null;
-            MaxBatteryVoltsEntry.BindingContext = null;
-            MinBatteryVoltsEntry.BindingContext = null;
-            MaxOxygenSensorVoltsEntry.BindingContext = null;
-            MinOxygenSensorVoltsEntry.BindingContext = null;
-            BindingContext = null;
-            Content = null;
-            // DISPOSE
+                ServerAddressEntry.BindingContext = null;
+                TCPPortEntry.BindingContext = null;
+                CoolingTempEntry.BindingContext = null;
+                MaxBatteryVoltsEntry.BindingContext = null;
+                MinBatteryVoltsEntry.BindingContext = null;
+                MaxOxygenSensorVoltsEntry.BindingContext = null;
+                MinOxygenSensorVoltsEntry.BindingContext = null;
+                BindingContext = null;
+                Content = null;
+                // DISPOSE
 
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            GC.Collect();
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+            });
         }
 
         private async void CoolingTempEntry_TextChanged(object sender, TextChangedEventArgs e)

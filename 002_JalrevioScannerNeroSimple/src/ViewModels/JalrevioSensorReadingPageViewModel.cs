@@ -238,23 +238,23 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                             isPlottable = true
                         };
 
-                        // With 100 points, the event whose index is 100 first removes the point at
-                        // x = 0, so the window then covers x = 1 to 100.
-                        var nextIndex = _PlotStates[varIdx].PlotLastIndex + 1;
-
-                        if (nextIndex >= _PlotMaxNumberOfPoints)
-                            ((DataPointSeries)LineSeries[varIdx]).Points.RemoveAt(0);
-
-                        ((DataPointSeries)LineSeries[varIdx]).Points.Add(new DataPoint(nextIndex, Convert.ToDouble(value)));
-                        _PlotStates[varIdx].PlotLastIndex = nextIndex;
-
-
-                        // Only the notifications and the redraw go to the main thread; the reading
-                        // slot and the series points change on the thread that raised the event.
+                        // The series points, the notifications and the redraw go to the main
+                        // thread, so the points never change while the plot is drawn; the reading
+                        // slot changes on the thread that raised the event.
                         Device.BeginInvokeOnMainThread(() =>
                         {
                             try
                             {
+                                // With 100 points, the event whose index is 100 first removes the
+                                // point at x = 0, so the window then covers x = 1 to 100.
+                                var nextIndex = _PlotStates[varIdx].PlotLastIndex + 1;
+
+                                if (nextIndex >= _PlotMaxNumberOfPoints)
+                                    ((DataPointSeries)LineSeries[varIdx]).Points.RemoveAt(0);
+
+                                ((DataPointSeries)LineSeries[varIdx]).Points.Add(new DataPoint(nextIndex, Convert.ToDouble(value)));
+                                _PlotStates[varIdx].PlotLastIndex = nextIndex;
+
                                 RaisePropertyChanged(nameof(VarReadings));
                                 RaisePropertyChanged(nameof(JalrevioSensorReader));
 

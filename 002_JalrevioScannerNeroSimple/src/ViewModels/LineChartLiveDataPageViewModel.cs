@@ -165,11 +165,18 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                     readingAttempt = null;
                 }
 
+                // A failed or empty reading adds no point but still waits out the 100 ms.
                 if(readingAttempt == null)
+                {
+                    await delayTask;
                     return;
+                }
                 
                 if (!readingAttempt.value.HasValue)
+                {
+                    await delayTask;
                     return;
+                }
 
                 var yPoint = (double)readingAttempt.value.Value;
 

@@ -322,10 +322,11 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                         {
                             // Si la puce OBD Bluetooth est déconnectée, on cache le conteneur avec les contrôles ELM327.
                             timer.Change(intervalDisconnected, Timeout.Infinite);
-                            // After a lost connection a fresh controller replaces the old one
-                            // before isConnected drops, so the next Connect starts from a new
-                            // instance.
+                            // After a lost connection a fresh controller replaces the old one, here
+                            // and in the diagnostic module, before isConnected drops, so the next
+                            // Connect starts from a new instance.
                             ELM327 = ELM327Controller.RenewInstanceAsync(ElmConfig).Result;
+                            AssignELMToOBDII(ELM327);
                             isConnected = false;
                         }
                         else
@@ -359,19 +360,20 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         public async Task<ELM327Controller> GetConfiguredELMInstance()
         {
             var elmInstance = await ELM327Controller.GetInstanceAsync(ElmConfig);
-            // Notifications are raised only when the returned instance differs from the current
-            // one.
-            if (elmInstance != ELM327)
+            var previousInstance = ELM327;
+            // The diagnostic module and this view model must share the same controller, so the
+            // instance is passed to _obdii as well as stored.
+            AssignELMToOBDII(elmInstance);
+            ELM327 = elmInstance;
+            // Notifications are raised only when the returned instance differs from the previous
+            // one, after it is stored, so bindings read the new controller.
+            if (elmInstance != previousInstance)
             {
                 RaisePropertyChanged(nameof(IsELMReady));
                 RaisePropertyChanged(nameof(IsELMNotReady));
                 RaisePropertyChanged(nameof(IsBluetoothConnectButtonVisible));
                 RaisePropertyChanged(nameof(IsBluetoothDisconnectButtonVisible));
             }
-            // The diagnostic module and this view model must share the same controller, so the
-            // instance is passed to _obdii as well as stored.
-            AssignELMToOBDII(elmInstance);
-            ELM327 = elmInstance;
             return elmInstance;
         }
         public void AssignELMToOBDII(ELM327Controller elm327)
@@ -592,6 +594,9 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
             // le gros bout, il découvre le protocol en cours.
             await Task.Run(async () =>
             {
+                // A new search drops the protocol found before, so a success below copies the new
+                // one.
+                protocolFound = false;
                 // Set from the background thread. The protocolFound assignment below replaces it
                 // with the protocol name on success.
                 connectedText = AppResources.SearchingProtocols; // afficher l'état

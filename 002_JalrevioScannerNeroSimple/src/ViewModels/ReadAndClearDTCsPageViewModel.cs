@@ -183,15 +183,16 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
                     });
                 }
 
-                dicDTC = await _obdii.readDTC(searchPendingDTCs: false);  //current
+                // A variable of its own, since the pending update above may run after this read.
+                var dicConfirmedDTC = await _obdii.readDTC(searchPendingDTCs: false);  //current
                 debugResponseText += _obdii.lastResponse;
 
-                if (dicDTC != null)
+                if (dicConfirmedDTC != null)
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         foundConfirmedDTCs.Clear();
-                        foreach (var item in dicDTC)
+                        foreach (var item in dicConfirmedDTC)
                             foundConfirmedDTCs.Add(new DTC { DTC_Code = item.Key, DTC_Desc = item.Value });
                     });
                 }
@@ -219,12 +220,15 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels
         }
 
         /// <summary>
-        /// After the clear, isSearching stays on during the 3-second wait so the busy state shows.
-        /// It is set back to false just before the read, since readDTCsAsync does nothing while the
-        /// flag is true.
+        /// Does nothing while a read is running, as readDTCsAsync does. After the clear,
+        /// isSearching stays on during the 3-second wait so the busy state shows. It is set back to
+        /// false just before the read, since readDTCsAsync does nothing while the flag is true.
         /// </summary>
         public async Task clearAndRereadDTCs()
         {
+            if (isSearching)
+                return;
+
             await clearDTCs();
 
             isSearching = true;

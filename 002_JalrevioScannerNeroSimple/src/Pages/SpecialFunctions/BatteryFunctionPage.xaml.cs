@@ -34,14 +34,16 @@ namespace Jalrevio.Scanner.NeroSimple.Pages.SpecialFunctions
 
         private async Task TriggerVariableRead()
         {
+            // This appearance's token: a later appearance replaces the field, not this loop's token.
+            var ct = _ct;
             // Not awaited, so OnAppearing returns at once while reads continue in the background.
             _ = Task.Run(async () => {
                 try
                 {
-                    while (!_ct.IsCancellationRequested)
+                    while (!ct.IsCancellationRequested)
                     {
-                        _ct.ThrowIfCancellationRequested();
-                        await viewModel.readVariable(_ct);
+                        ct.ThrowIfCancellationRequested();
+                        await viewModel.readVariable(ct);
                     }
                 }
                 catch (OperationCanceledException)
@@ -58,7 +60,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages.SpecialFunctions
                     }
                 }
 
-            }, _ct);
+            }, ct);
 
         }
         protected override async void OnAppearing()

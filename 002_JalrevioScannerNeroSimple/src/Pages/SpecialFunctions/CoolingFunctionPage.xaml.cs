@@ -85,17 +85,19 @@ namespace Jalrevio.Scanner.NeroSimple.Pages.SpecialFunctions
 
         private void TriggerVariableRead()
         {
+            // This appearance's token: a later appearance replaces the field, not this loop's token.
+            var ct = _ct;
             Task.Run(async () =>
             {
                 try
                 {
                     // The loop has no delay of its own, so each new read starts as soon as the
                     // previous readVariable call completes; the read itself sets the pace.
-                    while (!_ct.IsCancellationRequested)
+                    while (!ct.IsCancellationRequested)
                     {
-                        _ct.ThrowIfCancellationRequested();
+                        ct.ThrowIfCancellationRequested();
 
-                        await this.viewModel.readVariable(_ct);
+                        await this.viewModel.readVariable(ct);
                     }
                 }
                 catch (OperationCanceledException)
@@ -114,7 +116,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages.SpecialFunctions
                         await DisplayAlert(AppResources.INFO, message, AppResources.OK);
                     });
                 }
-            }, _ct);
+            }, ct);
         }
 
         protected override async void OnAppearing()

@@ -56,7 +56,10 @@ namespace Jalrevio.Scanner.NeroSimple.Pages.SpecialFunctions
 
         private async System.Threading.Tasks.Task TriggerVariableRead()
         {
-            this.viewModel.VariableToPoll = await App.Database.fetchVariable(20);
+            // The sensor chosen in the picker is kept; variable 20 is polled only when none is.
+            this.viewModel.VariableToPoll = (Variable)oxygenSensorPicker.SelectedItem ?? await App.Database.fetchVariable(20);
+            // This appearance's token: a later appearance replaces the field, not this loop's token.
+            var ct = _ct;
 
             Task.Run(async () =>
             {
@@ -65,12 +68,12 @@ namespace Jalrevio.Scanner.NeroSimple.Pages.SpecialFunctions
                     int triesCount = 0;
                     // Reads repeat until the page disappears; each failed read adds to triesCount,
                     // and the fourth failure ends the loop and shows the communication error.
-                    while (!_ct.IsCancellationRequested)
+                    while (!ct.IsCancellationRequested)
                     {
-                        _ct.ThrowIfCancellationRequested();
+                        ct.ThrowIfCancellationRequested();
                         try
                         {
-                            await this.viewModel.readVariable(_ct);
+                            await this.viewModel.readVariable(ct);
                         }
                         catch (OperationCanceledException e)
                         {
@@ -105,7 +108,7 @@ namespace Jalrevio.Scanner.NeroSimple.Pages.SpecialFunctions
                         });
                     }
                 }
-            }, _ct);
+            }, ct);
         }
 
         protected override async void OnAppearing()

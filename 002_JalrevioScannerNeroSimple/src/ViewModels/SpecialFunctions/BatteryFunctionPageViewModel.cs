@@ -133,10 +133,11 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels.SpecialFunctions
                 Task delayTask = Task.Delay(100);
                 System.Random randomObj = new System.Random();
                 var vr = await _elm327Controller.readVoltage();
-                // A failed read adds no point and skips the delay, so the next call follows
-                // immediately.
+                // A failed read adds no point but still waits out the 100 ms, so the loop does not
+                // flood the adapter.
                 if (!vr.HasValue)
                 {
+                    await delayTask;
                     return;
                 }
                 double valor = (double)vr.Value;

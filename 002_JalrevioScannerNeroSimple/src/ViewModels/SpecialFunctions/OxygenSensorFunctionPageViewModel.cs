@@ -190,14 +190,16 @@ namespace Jalrevio.Scanner.NeroSimple.ViewModels.SpecialFunctions
                     varReading = null;
                 }
 
-                // A failed or empty reading returns early without awaiting the delay and without
-                // advancing xValue, so the next call comes sooner and leaves no gap on the x axis.
+                // A failed or empty reading returns early, after the delay, without advancing
+                // xValue, so it leaves no gap on the x axis.
                 if (varReading == null)
                 {
+                    await delayTask;
                     return;
                 }
                 if (varReading.value == null)
                 {
+                    await delayTask;
                     return;
                 }
 
