@@ -32,10 +32,24 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                 Assert.Single(Regex.Matches(log.ToString(), "-> 0100"));
                 Assert.True(app.Screen.WaitFor(Protocol, AppSession.Wait), app.Screen.Render());
 
-                // The adapter goes away: the watch turns back to Disconnected.
+                // The adapter restarts: the watch turns Disconnected, then Connected, and Connect to ECU
+                // finds the protocol through the renewed link, the one link the adapter serves.
                 adapter.Stop();
-                Assert.True(app.Screen.WaitFor("label \"" + AppResources.Disconnected + "\"", TimeSpan.FromSeconds(30)), app.Screen.Render());
-                Assert.Empty(app.Screen.Errors);
+                var backLog = new StringWriter();
+                using (var back = new AdapterServer(AppSession.CarFile("can-car.txt"), adapter.Port) { Log = TextWriter.Synchronized(backLog) })
+                {
+                    back.Start();
+                    Assert.True(app.Screen.WaitFor("label \"" + AppResources.Disconnected + "\"", TimeSpan.FromSeconds(30)), app.Screen.Render());
+                    Assert.True(app.Screen.WaitFor("label \"" + AppResources.Connected + "\"", AppSession.Wait), app.Screen.Render());
+                    app.Tap(AppResources.connectToECUButton_Text);
+                    Assert.True(app.Screen.WaitFor(Protocol, AppSession.Wait), app.Screen.Render());
+                    Assert.DoesNotContain("[2]", backLog.ToString());
+
+                    // The adapter goes away: the watch turns back to Disconnected.
+                    back.Stop();
+                    Assert.True(app.Screen.WaitFor("label \"" + AppResources.Disconnected + "\"", TimeSpan.FromSeconds(30)), app.Screen.Render());
+                    Assert.Empty(app.Screen.Errors);
+                }
             }
         }
 

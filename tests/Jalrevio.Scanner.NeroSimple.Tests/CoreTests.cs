@@ -85,6 +85,28 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         }
 
         [Fact]
+        public async Task WifiLinkConnectsAgainAfterTheAdapterClosesIt()
+        {
+            var car = Elm327Adapter.Car.Parse("protocol 6\n05 7B");
+            using (var adapter = new Elm327Adapter.AdapterServer(car) { Log = TextWriter.Null })
+            {
+                adapter.Start();
+                var config = new ELM327AdapterConfiguration { ELM327NetworkTechnology = ELM327NetworkTechnology.WIFI, ServerIPAddress = "127.0.0.1", TCPPort = adapter.Port };
+                var controller = await ELM327Controller.RenewInstanceAsync(config);
+                Assert.Contains("ELM327", await controller.sendMessageAsync("ati"));
+
+                // The adapter restarts: the exchange that finds the link closed fails, the next connects again.
+                adapter.Stop();
+                using (var back = new Elm327Adapter.AdapterServer(car, adapter.Port) { Log = TextWriter.Null })
+                {
+                    back.Start();
+                    await Record.ExceptionAsync(() => controller.sendMessageAsync("ati"));
+                    Assert.Contains("ELM327", await controller.sendMessageAsync("ati"));
+                }
+            }
+        }
+
+        [Fact]
         public void ResponseRules()
         {
             // Terminators and the prompt are cut; a reply without them is kept as it is.
@@ -94,6 +116,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
             var bytes = ModuleDiagTools.removeEndOfResponseCharsAndParseBytes("41 0C 1A F8\r\n\r\n>");
             Assert.Equal(new byte[] { 0x1A, 0xF8 }, ModuleDiagTools.removeFirstTwoBytes(bytes));
             Assert.Throws<System.Exception>(() => ModuleDiagTools.parseBytesFromString("41 0C ZZ"));
+            Assert.Equal(new byte[] { 0x41, 0x0C }, ModuleDiagTools.parseBytesFromString("41 0C 1A F8", 2));
 
             Assert.True(ModuleDiagTools.checkIfError("NO DATA\r\n\r\n>"));
             Assert.True(ModuleDiagTools.checkIfError("?\r\n\r\n>"));

@@ -77,6 +77,10 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                 // Coolant rises to 120 °C: current and max follow, min stays (Min, Current, Max labels).
                 adapter.Car.SetPid(0x05, new byte[] { 0xA0 });
                 WaitForItems(app, "label \"83.00\"\nlabel \"120.00\"\nlabel \"120.00\"");
+
+                // The variable that had no data gets a value: its gauge shows again.
+                adapter.Car.SetPid(0x08, new byte[] { 0x90 });
+                WaitForItems(app, "label \"12.50 %\"");
                 Assert.Empty(app.Screen.Errors);
             }
         }
@@ -84,7 +88,8 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void OscilloscopePlotsAndPauses()
         {
-            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
+            var log = new StringWriter();
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Synchronized(log) })
             using (var app = new AppSession())
             {
                 Open(app, adapter, AppResources.readPIDVariableButton_Text, "LiveDataSelectionPage");
@@ -102,6 +107,13 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                 Assert.Equal(paused, Points(app));
                 app.Screen.Tap(app.Screen.Find("button"));
                 Assert.True(app.Screen.WaitFor(() => Points(app) > paused + 2, AppSession.Wait), app.Screen.Render());
+
+                // The car stops answering the PID: the reads keep their 100 ms pace (at most 10 a second).
+                adapter.Car.RemovePid(0x0C);
+                Thread.Sleep(500);
+                var before = Regex.Matches(log.ToString(), "-> 010C").Count;
+                Thread.Sleep(2000);
+                Assert.InRange(Regex.Matches(log.ToString(), "-> 010C").Count - before, 1, 25);
                 Assert.Empty(app.Screen.Errors);
             }
         }
@@ -133,6 +145,32 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                 Assert.DoesNotContain("row ", Items(app));
                 Assert.Empty(adapter.Car.StoredCodes);
                 Assert.Empty(app.Screen.Errors);
+            }
+        }
+
+        [Fact]
+        public void TroubleCodeGroupsKeepTheirCodesWhileTheScreenIsBusy()
+        {
+            using (var adapter = new AdapterServer(new BusyScreenElm327(Car.Load(AppSession.CarFile("can-car.txt")))) { Log = TextWriter.Null })
+            using (var app = new AppSession())
+            {
+                Open(app, adapter, AppResources.readAndClearDTCButton_Text, "ReadAndClearDTCsPage");
+                WaitForItems(app, "label \"1 " + AppResources.PendingDTCs + " " + AppResources.And + " 2 " + AppResources.storedDTCs + "\"");
+                Assert.Matches("group \"" + AppResources.Pending + "\":\n.*P0171.*\n.*group \"" + AppResources.Stored + "\":\n.*P0133", app.Screen.Render());
+                Assert.Empty(app.Screen.Errors);
+            }
+        }
+
+        /// <summary>An adapter that answers as the stand-in does; the phone's main thread is busy for a moment as the pending codes come.</summary>
+        private class BusyScreenElm327 : Elm327
+        {
+            public BusyScreenElm327(Car car) : base(car) { }
+
+            protected override System.Collections.Generic.List<string> Answer(string command)
+            {
+                if (command == "07")
+                    Device.BeginInvokeOnMainThread(() => Thread.Sleep(1000));
+                return base.Answer(command);
             }
         }
 

@@ -20,7 +20,8 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void BatteryPlotsAtrvWithSettingsLimitsAndPauses()
         {
-            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
+            var log = new StringWriter();
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Synchronized(log) })
             using (var app = new AppSession())
             {
                 adapter.Start();
@@ -33,6 +34,8 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                 var series = app.Screen.OnMainThread(() => (ThreeColorLineSeries)app.Screen.CurrentPage.FindByName<PlotView>("oxyLinePlotView").Model.Series[0]);
                 Assert.Equal((13.0, 10.0), (series.LimitHi, series.LimitLo));
                 AssertPlayPause(app, () => series.Points.Last().X);
+                PauseAndResume(app);
+                AssertOneReadLoop(log, "-> atrv");
                 Assert.Empty(app.Screen.Errors);
             }
         }
@@ -87,7 +90,8 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         [Fact]
         public void OxygenSensorPlotsChosenSensorWithSettingsLimits()
         {
-            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Null })
+            var log = new StringWriter();
+            using (var adapter = new AdapterServer(AppSession.CarFile("can-car.txt")) { Log = TextWriter.Synchronized(log) })
             using (var app = new AppSession())
             {
                 adapter.Start();
@@ -104,6 +108,11 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                     (ThreeColorLineSeries)app.Screen.CurrentPage.FindByName<PlotView>("oxyLinePlotView").Model.Series[0]);
                 Assert.Equal((0.8, 0.2), (series().LimitHi, series().LimitLo));
                 AssertPlayPause(app, () => series().Points.Last().X);
+
+                // Back in the app: one read loop, still on the sensor chosen.
+                PauseAndResume(app);
+                AssertOneReadLoop(log, "-> 0115");
+                Assert.Equal(0.8, app.Screen.OnMainThread(() => series().Points.Last().Y));
                 Assert.Empty(app.Screen.Errors);
             }
         }
@@ -142,12 +151,24 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
             }
 
             // The high-pressure sensor: its gauge alone.
-            using (var sensor = new SensorServer(highPressure: 350) { Log = TextWriter.Null })
+            using (var sensor = new SensorServer(highPressure: 350) { Log = TextWriter.Null, Interval = 3000 })
             using (var app = OpenSensorReadings(sensor))
             {
                 Assert.True(app.Screen.WaitFor("label \"350.00 bar\"", AppSession.Wait), app.Screen.Render());
                 Thread.Sleep(500);
                 Assert.DoesNotContain("label \"Pressure\"", app.Screen.Render());
+
+                // Left and opened again while a frame is awaited: the readings go on.
+                app.Screen.Back();
+                app.WaitForPage("MainPage");
+                app.Tap(AppResources.JalrevioSensorRead);
+                app.WaitForPage("JalrevioSensorReadingPage");
+                foreach (var value in new[] { 420, 450 })
+                {
+                    sensor.SetValue("highpressure", value);
+                    Assert.True(app.Screen.WaitFor("label \"" + value + ".00 bar\"", AppSession.Wait), app.Screen.Render());
+                }
+                Assert.Empty(app.Screen.Errors);
             }
         }
 
@@ -174,6 +195,19 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
             app.ConnectToEcu(port);
             app.Tap(AppResources.testsButton_Text);
             app.Tap(function);
+        }
+
+        /// <summary>The app goes to the background and comes back, as Android pauses and resumes it: the page disappears and appears again.</summary>
+        private static void PauseAndResume(AppSession app) =>
+            app.Screen.OnMainThread(() => { var page = app.Screen.CurrentPage; page.SendDisappearing(); page.SendAppearing(); });
+
+        /// <summary>Reads paced at 100 ms by one loop: at most about 20 of these requests in two seconds.</summary>
+        private static void AssertOneReadLoop(StringWriter log, string request)
+        {
+            Thread.Sleep(500);
+            var before = log.ToString().Split(request).Length;
+            Thread.Sleep(2000);
+            Assert.InRange(log.ToString().Split(request).Length - before, 1, 25);
         }
 
         /// <summary>The play/pause button stops the plot's x from advancing and starts it again.</summary>

@@ -333,6 +333,8 @@ namespace Jalrevio.Scanner.NeroSimple.Core.Devices
             }
             catch (Exception t)
             {
+                // A failed exchange drops the socket too, so the next message connects again.
+                closeWifiConnection();
                 throw t;
             }
 
