@@ -71,6 +71,15 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
             Assert.True(Screen.WaitFor(() => !Screen.Render().Contains(AppResources.testsButton_Text + " \udb80\ude95\" (disabled)"), Wait), Screen.Render());
         }
 
+        /// <summary>Reads paced at 100 ms by one loop: at most about 20 of these requests in two seconds.</summary>
+        public static void AssertOneReadLoop(StringWriter log, string request)
+        {
+            System.Threading.Thread.Sleep(500);
+            var before = log.ToString().Split(request).Length;
+            System.Threading.Thread.Sleep(2000);
+            Assert.InRange(log.ToString().Split(request).Length - before, 1, 25);
+        }
+
         /// <summary>Stops the app as Android does (properties saved) and starts it again on the same data.</summary>
         public void Restart()
         {

@@ -110,10 +110,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
 
                 // The car stops answering the PID: the reads keep their 100 ms pace (at most 10 a second).
                 adapter.Car.RemovePid(0x0C);
-                Thread.Sleep(500);
-                var before = Regex.Matches(log.ToString(), "-> 010C").Count;
-                Thread.Sleep(2000);
-                Assert.InRange(Regex.Matches(log.ToString(), "-> 010C").Count - before, 1, 25);
+                AppSession.AssertOneReadLoop(log, "-> 010C");
                 Assert.Empty(app.Screen.Errors);
             }
         }

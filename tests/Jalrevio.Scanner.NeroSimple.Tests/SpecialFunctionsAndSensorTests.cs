@@ -35,7 +35,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
                 Assert.Equal((13.0, 10.0), (series.LimitHi, series.LimitLo));
                 AssertPlayPause(app, () => series.Points.Last().X);
                 PauseAndResume(app);
-                AssertOneReadLoop(log, "-> atrv");
+                AppSession.AssertOneReadLoop(log, "-> atrv");
                 Assert.Empty(app.Screen.Errors);
             }
         }
@@ -111,7 +111,7 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
 
                 // Back in the app: one read loop, still on the sensor chosen.
                 PauseAndResume(app);
-                AssertOneReadLoop(log, "-> 0115");
+                AppSession.AssertOneReadLoop(log, "-> 0115");
                 Assert.Equal(0.8, app.Screen.OnMainThread(() => series().Points.Last().Y));
                 Assert.Empty(app.Screen.Errors);
             }
@@ -200,15 +200,6 @@ namespace Jalrevio.Scanner.NeroSimple.Tests
         /// <summary>The app goes to the background and comes back, as Android pauses and resumes it: the page disappears and appears again.</summary>
         private static void PauseAndResume(AppSession app) =>
             app.Screen.OnMainThread(() => { var page = app.Screen.CurrentPage; page.SendDisappearing(); page.SendAppearing(); });
-
-        /// <summary>Reads paced at 100 ms by one loop: at most about 20 of these requests in two seconds.</summary>
-        private static void AssertOneReadLoop(StringWriter log, string request)
-        {
-            Thread.Sleep(500);
-            var before = log.ToString().Split(request).Length;
-            Thread.Sleep(2000);
-            Assert.InRange(log.ToString().Split(request).Length - before, 1, 25);
-        }
 
         /// <summary>The play/pause button stops the plot's x from advancing and starts it again.</summary>
         private static void AssertPlayPause(AppSession app, Func<double> lastX)
